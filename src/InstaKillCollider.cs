@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class InstaKillCollider : MonoBehaviour
+{
+    public InstaKillCollider()
+    {
+    }
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+
+    /// <summary>
+    /// Any trigger object that has a VehicleController is killed on contact; other objects are
+    /// ignored.
+    /// </summary>
+    private void OnTriggerEnter2D(Collider2D collision)
+    {
+        VehicleController c = collision.GetComponent<VehicleController>();
+        if (c != null)
+        {
+            c.kill();
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MapEliteCharacter : AbstractTooltipComponent
+{
+	public CharacterInstance characterInstance;
+
+	[SerializeField]
+	protected EquipmentRenderer driverRenderer;
+
+	/// <summary>
+	/// A null instance draws a placeholder driver, and the tooltip then receives null as its data.
+	/// </summary>
+	public void Render(CharacterInstance characterInstance)
+	{
+		this.characterInstance = characterInstance;
+		if (characterInstance != null)
+		{
+			driverRenderer.Render(characterInstance);
+		}
+		else
+		{
+			driverRenderer.RenderDummy();
+		}
+	}
+
+	protected override object GetTooltipData()
+	{
+		return characterInstance;
+	}
+}
