@@ -200,11 +200,11 @@ public abstract class AbstractProfilePageManager : MonoBehaviour
             PageAbilityIcon icon = icons[i];
             if (i < filteredTraits.Count)
             {
-                icon.Render(filteredTraits.GetKeys()[i], filteredTraits.GetValues()[i]);
+                icon.Render(filteredTraits.GetKeys()[i], filteredTraits.GetValues()[i], filteredTraits.GetValues()[i]);
             }
             else
             {
-                icon.Render(null);
+                icon.Render(null, 0, 0);
             }
         }
     }

@@ -40,14 +40,13 @@ public class CalendarModel : ISerializableData
 	}
 
 	/// <summary>
-	/// Cycles 1 to 7 and does not fall as the week passes: day 1 gives 2, day 6 gives 7, day 7
-	/// gives 1.
+	/// The days left in the week: day 1 gives 6, day 6 gives 1, day 7 gives 7, day 13 gives 1.
 	/// </summary>
 	public uint daysRemaining
 	{
 		get
 		{
-			return 1 + days % 7;
+			return 7 - days % 7;
 		}
 	}
 

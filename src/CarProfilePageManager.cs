@@ -17,7 +17,7 @@ public class CarProfilePageManager : AbstractProfilePageManager
         // Keeps only non-ability traits, then narrows further. Only traits whose description is
         // "origin" are shown, in displaySort order.
         traits = gameDataProvider.FilterTraitsBy(traits, false);
-        traits = gameDataProvider.FilterTraitsBy(traits, false, false, true);
+        traits = gameDataProvider.FilterTraitsBy(traits, false, false, true, false);
         List<TraitEntry> traitList = new List<TraitEntry>();
         foreach (string id in traits.GetKeys())
         {

@@ -125,11 +125,11 @@ public class CharacterOrVehicleInstance
 	}
 
 	/// <summary>
-	/// Replaces the damage total rather than adding to it, clamped to MaxHealth.
+	/// Adds to the damage total, clamped to MaxHealth; the sum cannot wrap the uint.
 	/// </summary>
 	public void ApplyDamage(uint newDamage)
 	{
-		damage = Math.Min(newDamage, MaxHealth);
+		damage = (uint)Math.Min((ulong)damage + newDamage, MaxHealth);
 	}
 
 	/// <summary>

@@ -10,10 +10,10 @@ public class CharacterBarkEntry
 
     public CharacterBarkEntry(Dictionary<string, string> rawData)
     {
-        uid = GenericHelper.ExtractString(rawData, "uid");
-        unitType = GenericHelper.ExtractString(rawData, "class");
-        text = GenericHelper.ExtractString(rawData, "text");
-        string type = GenericHelper.ExtractString(rawData, "type");
+        uid = UnityExtension.ExtractString(rawData, "uid");
+        unitType = UnityExtension.ExtractString(rawData, "class");
+        text = UnityExtension.ExtractString(rawData, "text");
+        string type = UnityExtension.ExtractString(rawData, "type");
         // An unknown or missing type string leaves the enum at its default value.
         switch (type)
         {

@@ -325,8 +325,8 @@ public class EventManager : MonoBehaviour
                     controller.driverRenderer.Render(driverXP);
                     controller.driverRenderer.gameObject.SetActive(true);
 
-                    // Only the row is shown; no experience is applied to the driver.
                     controller.label.text = "XP " + operations;
+                    driverXP.Experience = (uint)Mathf.Max((int)driverXP.Experience + parsedValue, 0);
                     break;
                 //car complaint
                 case EventResultType.CAR_COMPLAINT:
@@ -420,9 +420,8 @@ public class EventManager : MonoBehaviour
                     controller.driverRenderer.gameObject.SetActive(true);
                     controller.label.text = "Medkits " + operations;
 
-                    // The sum is cast to uint, so a penalty larger than the current count wraps
-                    // around to a very large number instead of stopping at zero.
-                    mapManager.playerProfile.ownedMedkits = (uint)(mapManager.playerProfile.ownedMedkits + parsedValue);
+                    // Clamped at zero, as AddCurrency does for cash.
+                    mapManager.playerProfile.ownedMedkits = (uint)Mathf.Max((int)mapManager.playerProfile.ownedMedkits + parsedValue, 0);
                     break;
                 //repairkit
                 case EventResultType.REPAIRKIT:
@@ -431,7 +430,7 @@ public class EventManager : MonoBehaviour
                     controller.carRenderer.gameObject.SetActive(true);
                     controller.label.text = "Repairkits " + operations;
 
-                    mapManager.playerProfile.ownedRepairKits = (uint)(mapManager.playerProfile.ownedRepairKits + parsedValue);
+                    mapManager.playerProfile.ownedRepairKits = (uint)Mathf.Max((int)mapManager.playerProfile.ownedRepairKits + parsedValue, 0);
                     break;
                 //race
                 case EventResultType.RACE:

@@ -46,8 +46,15 @@ public class GameManager : MonoBehaviour
     {
         Debug.Log("Loading from: " + GetSaveFilePath());
         
-        // Load never reads the file; it always rebuilds three slots (one sample profile, two
-        // empty) and writes them straight back over the save.
+        // Reads the save file when there is one; only without it are three slots built (one
+        // sample profile, two empty) and saved.
+        if (File.Exists(GetSaveFilePath()))
+        {
+            FileStream file = File.OpenRead(GetSaveFilePath());
+            savedProfiles = (List<PlayerProfileModel>)new BinaryFormatter().Deserialize(file);
+            file.Close();
+            return;
+        }
         savedProfiles = new List<PlayerProfileModel>();
         savedProfiles.Add(CreateFakeProfile());
         // Empty slots are kept as null entries so slot indexes stay fixed at 0 to 2.
@@ -59,7 +66,7 @@ public class GameManager : MonoBehaviour
 
     PlayerProfileModel CreateFakeProfile()
     {
-        var playerProfile = new PlayerProfileModel();
+        var playerProfile = new PlayerProfileModel(0);
         // Starts owned kits equal to the storage values.
         playerProfile.ownedMedkits = playerProfile.storageMedkits;
         playerProfile.ownedRepairKits = playerProfile.storageRepairKits;

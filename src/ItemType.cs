@@ -1,12 +1,13 @@
 using System.ComponentModel;
 
 /// <summary>
-/// Description strings hold lowercase slot keys. The first seven members are body slots, the next
+/// Description strings hold lowercase slot keys. After NONE, seven members are body slots, the next
 /// three vehicle parts, the last three cosmetics; numbering follows declaration order.
 /// </summary>
 [System.Serializable]
 public enum ItemType
 {
+    NONE,
     [Description("head")] HEAD,
     [Description("body")] BODY,
     [Description("hat")] HAT,

@@ -348,8 +348,8 @@ public class RaceManagerPage : MonoBehaviour {
 
         // The cooldown figure compares the support seat with the vehicle, using the same rule. It
         // is shown as a negative percentage.
-        int driver2CooldownReduction = GameDataProvider.GetCooldownReduction(driver2TraitSet.GetValue(CoreTrait.CORE_ACCELERATION.GetDescription()));
-        int vehicleCooldownReduction = GameDataProvider.GetCooldownReduction(vehicleTraitSet.GetValue(CoreTrait.CORE_ACCELERATION.GetDescription()));
+        int driver2CooldownReduction = GameDataProvider.GetCooldownReduction(driver2TraitSet.GetValue(CoreTrait.CORE_COOLDOWN_REFRESH.GetDescription()));
+        int vehicleCooldownReduction = GameDataProvider.GetCooldownReduction(vehicleTraitSet.GetValue(CoreTrait.CORE_COOLDOWN_REFRESH.GetDescription()));
         bool hasBetterCooldownReductionVehicle = vehicleCooldownReduction > driver2CooldownReduction;
 
         cooldownArrowCharacter.enabled = !hasBetterCooldownReductionVehicle;
