@@ -50,14 +50,14 @@ public static class MapPages
         Wiring.Set(page, "allFilter", all);
         Wiring.Set(page, "hoboFilter", MakeToggle(filters.gameObject, "Hobos", filters, "Hobos"));
 
-        // Favourite slots: picking one makes the next driver clicked that slot's favourite.
+        // Favourite slots: picking one makes the next driver clicked that slot's favourite; off picks none.
         ToggleGroup slots = Wiring.Child<ToggleGroup>(go, "Slots");
         var elites = new System.Collections.Generic.List<Toggle>();
         for (int i = 0; i < 5; i++)
         {
             int index = i;
             Toggle slot = MakeToggle(slots.gameObject, i.ToString(), slots, null, typeof(EquipmentRenderer));
-            slot.onValueChanged.AddListener(isOn => { if (isOn) page.ClickOnEliteButton(index); });
+            slot.onValueChanged.AddListener(isOn => page.ClickOnEliteButton(isOn ? index : -1));
             elites.Add(slot);
         }
         Wiring.Set(page, "elites", elites);

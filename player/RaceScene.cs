@@ -187,6 +187,7 @@ public static class RaceScene
         foreach (string slot in slots)
         {
             GameObject view = Wiring.Child(go, slot, ui ? typeof(Image) : typeof(SpriteRenderer));
+            view.SetActive(false);
             Wiring.Set(renderer, slot + "View", view);
             Wiring.Set(renderer, slot + "Container", view);
         }

@@ -349,6 +349,7 @@ public abstract class AbstractProfilePageManager : MonoBehaviour
             // Whatever the slot held before is returned to the inventory, so swapping never
             // destroys an item.
             ItemInstance previousItem = selectedData.EquipItem(itemInstance, selectedEquipmentSlot);
+            playerProfile.items.Remove(itemInstance);
             if (previousItem != null)
             {
                 playerProfile.items.Add(previousItem);

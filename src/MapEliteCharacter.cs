@@ -9,7 +9,7 @@ public class MapEliteCharacter : AbstractTooltipComponent
 	protected EquipmentRenderer driverRenderer;
 
 	/// <summary>
-	/// A null instance draws a placeholder driver, and the tooltip then receives null as its data.
+	/// A null instance draws a placeholder driver, and the tooltip then shows the vacancy.
 	/// </summary>
 	public void Render(CharacterInstance characterInstance)
 	{
@@ -26,6 +26,6 @@ public class MapEliteCharacter : AbstractTooltipComponent
 
 	protected override object GetTooltipData()
 	{
-		return characterInstance;
+		return (object)characterInstance ?? this;
 	}
 }

@@ -120,6 +120,7 @@ public class MapPagesTests
         Play.Run("click " + page + "Items/List/0");
         Assert.Same(hats[1], driver.GetItemFromSlot(EquipmentSlot.HAT));
         Assert.Contains(oldHat, Profile.items.ToList());
+        Assert.DoesNotContain(hats[1], Profile.items.ToList());
         Play.Run("hover " + page + "Slots/HAT");
         Assert.Equal(hats[1].getName(), Txt(Tips + "ItemTooltip(Clone)/title"));
     }

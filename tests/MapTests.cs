@@ -395,6 +395,9 @@ public class MapTests
         Assert.Equal("Hey boss! I'm honored to be one of your favorites!", Wiring.Get<Text>(tip, "bark").text);
         Play.Run("leave " + C + "Favourites/Fav1");
         Assert.Empty(Children(C + "Tooltips"));
+        Play.Run("hover " + C + "Favourites/Fav0");
+        Assert.Equal("Vacancy", Wiring.Get<Text>(Play.Find<EliteTooltip>(C + "Tooltips/0"), "title").text);
+        Play.Run("leave " + C + "Favourites/Fav0");
 
         // The race manager shows icons only for traits the car boosts; when this crew has none, the
         // first icon of the driver profile's seat rows gets an ability the data holds.

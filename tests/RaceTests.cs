@@ -18,21 +18,34 @@ public class RaceTests
     static AbilityController Special => Wiring.Get<AbilityController>(Race, "abilityControllerSpecial");
     static CharacterAndVehicleInstance crew;
 
-    /// <summary>The map, then the profile's race and crew set as the page's start button sets them, then "Race".</summary>
-    static RaceManager StartRace(uint length = 20, int seed = 7)
+    /// <summary>The map, then the profile's race and crew set as the page's start button sets them, then "Race";
+    /// or through the page itself: a race marker, then its start button.</summary>
+    static RaceManager StartRace(uint length = 20, int seed = 7, bool viaPage = false)
     {
         Play.ToMap();
         Random.InitState(seed);
         var profile = Game.GetCurrentProfile();
-        profile.races[0].trackLength = length;
-        profile.selectedRaceModel = profile.races[0];
-        crew = profile.characterAndVehicleInstance = new CharacterAndVehicleInstance
+        if (viaPage)
         {
-            driverInstance = profile.characters[0], shotgunInstance = profile.characters[1],
-            supportInstance = profile.characters[2], vehicleInstance = profile.vehicles[0],
-        };
-        Object.FindObjectOfType<LoadingScreenManager>().LoadScene(GameScenes.RACE);
-        Commands.Step();
+            var marker = Play.Find("Map/Canvas/MapView/Markers").GetComponentsInChildren<MapMarker>()
+                .First(m => m.type == MapMarkerType.RACE && m.raceInstance != null);
+            marker.raceInstance.trackLength = length;
+            Play.Run("click Map/Canvas/MapView/Markers/" + marker.name, "click Map/Canvas/Folder/Pages/RaceManager/Start");
+            crew = Wiring.Get<CharacterAndVehicleInstance>(Race, "characterAndCarInstance");
+            Assert.Same(marker.raceInstance, Race.raceModel);
+        }
+        else
+        {
+            profile.races[0].trackLength = length;
+            profile.selectedRaceModel = profile.races[0];
+            crew = profile.characterAndVehicleInstance = new CharacterAndVehicleInstance
+            {
+                driverInstance = profile.characters[0], shotgunInstance = profile.characters[1],
+                supportInstance = profile.characters[2], vehicleInstance = profile.vehicles[0],
+            };
+            Object.FindObjectOfType<LoadingScreenManager>().LoadScene(GameScenes.RACE);
+            Commands.Step();
+        }
         Assert.Equal("Race", EngineHost.SceneName);
         return Race;
     }
@@ -74,8 +87,9 @@ public class RaceTests
     [Fact]
     public void Job1_Loading_TakesTheChosenRaceAndCrewAndBuildsLanesTrackAndBar()
     {
-        var race = StartRace(length: 40);
+        var race = StartRace(length: 40, viaPage: true);
         var profile = Game.GetCurrentProfile();
+        Assert.True(profile.vehicles.IndexOf(crew.vehicleInstance) >= 0 && profile.characters.IndexOf(crew.driverInstance) >= 0);
         Assert.Null(profile.selectedRaceModel);
         Assert.Null(profile.characterAndVehicleInstance);
         Assert.Null(Saved().selectedRaceModel);
