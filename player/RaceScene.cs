@@ -140,6 +140,7 @@ public static class RaceScene
         Trigger(inside, new Vector2(1, 4));
         GameObject train = Wiring.Child(layer, "Train", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(EnvironmentTrainController));
         Trigger(train, new Vector2(3, 1));
+        train.GetComponent<Rigidbody2D>().isKinematic = true;
         Wiring.Child(train, "Smoke", typeof(ParticleSystem));
         EnvironmentTrain environment = layer.GetComponent<EnvironmentTrain>();
         Wiring.Set(environment, "track", track);

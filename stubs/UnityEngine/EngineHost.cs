@@ -8,8 +8,13 @@ namespace UnityEngine
     public static class EngineHost
     {
         internal static List<GameObject> objects = new List<GameObject>();
-        internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        /// <summary>Per frame message, the behaviours whose type has it (creation order).</summary>
+        static readonly Dictionary<string, List<MonoBehaviour>> receivers = new Dictionary<string, List<MonoBehaviour>>
+            { ["FixedUpdate"] = new List<MonoBehaviour>(), ["Update"] = new List<MonoBehaviour>(), ["LateUpdate"] = new List<MonoBehaviour>() };
+        /// <summary>Enabled behaviours not started yet, by creation order (only types with Start or a per frame message).</summary>
+        static readonly PriorityQueue<MonoBehaviour, int> pendingStart = new PriorityQueue<MonoBehaviour, int>();
         internal static List<Collider2D> colliders = new List<Collider2D>();
+        internal static List<EdgeCollider2D> edges = new List<EdgeCollider2D>();
         internal static List<Rigidbody2D> bodies = new List<Rigidbody2D>();
         internal static List<Coroutine> coroutines = new List<Coroutine>();
         static List<(Object obj, float at)> pendingDestroy = new List<(Object, float)>();
@@ -34,7 +39,8 @@ namespace UnityEngine
         {
             pendingScene = null; building = false; suppress = 0;
             foreach (GameObject g in objects.ToArray()) DestroyNow(g, false);
-            objects.Clear(); behaviours.Clear(); colliders.Clear(); bodies.Clear(); coroutines.Clear();
+            objects.Clear(); colliders.Clear(); edges.Clear(); bodies.Clear(); coroutines.Clear(); pendingStart.Clear();
+            foreach (List<MonoBehaviour> list in receivers.Values) list.Clear();
             pendingDestroy.Clear(); scenes.Clear(); touching.Clear(); Exceptions.Clear();
             pendingScene = null; building = false; suppress = 0; AfterBuild = null; SceneBuilt = null;
             SceneName = ""; Time.frame = 0; Input.down.Clear(); Input.next.Clear(); Application.quit = false;
@@ -67,11 +73,11 @@ namespace UnityEngine
         {
             Input.down = Input.next; Input.next = new HashSet<KeyCode>();
             RunStarts();
-            Send("FixedUpdate", true);
+            Send("FixedUpdate");
             Physics2D.Step();
             RunStarts();
-            Send("Update", true);
-            Send("LateUpdate", true);
+            Send("Update");
+            Send("LateUpdate");
             foreach (Coroutine c in coroutines.ToArray())
             {
                 if (c.done) continue;
@@ -105,8 +111,8 @@ namespace UnityEngine
         internal static void Register(GameObject g) => objects.Add(g);
         internal static void Register(Component c)
         {
-            if (c is MonoBehaviour mb) behaviours.Add(mb);
-            else if (c is Collider2D col) colliders.Add(col);
+            if (c is MonoBehaviour mb) { foreach (var r in receivers) if (Find(mb.GetType(), r.Key) != null) r.Value.Add(mb); }
+            else if (c is Collider2D col) { colliders.Add(col); if (col is EdgeCollider2D e) edges.Add(e); }
             else if (c is Rigidbody2D rb) bodies.Add(rb);
         }
 
@@ -142,7 +148,12 @@ namespace UnityEngine
             if (!Live(mb.go) || mb.destroyed) return;
             if (active && !mb.awoken) { mb.awoken = true; Call(mb, "Awake"); active = mb.go.activeInHierarchy; }
             bool on = active && mb.m_Enabled && mb.awoken && !mb.destroyed;
-            if (on && !mb.onState) { mb.onState = true; Call(mb, "OnEnable"); }
+            if (on && !mb.onState)
+            {
+                mb.onState = true;
+                if (!mb.started && Starts(mb.GetType())) pendingStart.Enqueue(mb, mb.id);
+                Call(mb, "OnEnable");
+            }
             else if (!on && mb.onState) { mb.onState = false; Call(mb, "OnDisable"); }
             if (!active) foreach (Coroutine c in coroutines) if (c.owner == mb) c.done = true;
         }
@@ -176,16 +187,27 @@ namespace UnityEngine
 
         static bool Running(MonoBehaviour mb) => !mb.destroyed && mb.onState && Live(mb.go);
 
+        static bool Starts(Type t) => Find(t, "Start") != null || Find(t, "FixedUpdate") != null || Find(t, "Update") != null || Find(t, "LateUpdate") != null;
+
+        /// <summary>Starts, in creation order, the enabled behaviours that existed when the pass began; one enabled during
+        /// the pass starts in it when it comes later in that order, else in the next pass.</summary>
         static void RunStarts()
         {
-            foreach (MonoBehaviour mb in behaviours.ToArray())
+            var later = new List<MonoBehaviour>();
+            int at = 0, limit = Object.serial;
+            while (pendingStart.TryDequeue(out MonoBehaviour mb, out int id))
+            {
+                if (id < at || id > limit) { later.Add(mb); continue; }
+                at = id;
                 if (!mb.started && Running(mb)) { mb.started = true; Call(mb, "Start"); }
+            }
+            foreach (MonoBehaviour mb in later) if (!mb.destroyed) pendingStart.Enqueue(mb, mb.id);
         }
 
-        static void Send(string message, bool startedOnly)
+        static void Send(string message)
         {
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (Running(mb) && (mb.started || !startedOnly) && Find(mb.GetType(), message) != null) Call(mb, message);
+            foreach (MonoBehaviour mb in receivers[message].ToArray())
+                if (Running(mb) && mb.started) Call(mb, message);
         }
 
         internal static void SendTo(GameObject g, string message, object arg)
@@ -205,13 +227,14 @@ namespace UnityEngine
             var due = pendingDestroy.FindAll(p => all || p.at <= Time.time + 1e-4f);
             pendingDestroy.RemoveAll(p => all || p.at <= Time.time + 1e-4f);
             foreach (var p in due) DestroyNow(p.obj, false);
-            Compact();
+            if (all || due.Count > 0) Compact();
         }
 
         static void Compact()
         {
-            objects.RemoveAll(o => o.destroyed); behaviours.RemoveAll(o => o.destroyed);
-            colliders.RemoveAll(o => o.destroyed); bodies.RemoveAll(o => o.destroyed);
+            objects.RemoveAll(o => o.destroyed);
+            foreach (List<MonoBehaviour> list in receivers.Values) list.RemoveAll(o => o.destroyed);
+            colliders.RemoveAll(o => o.destroyed); edges.RemoveAll(o => o.destroyed); bodies.RemoveAll(o => o.destroyed);
             touching.RemoveWhere(p => p.Item1.destroyed || p.Item2.destroyed);
         }
 

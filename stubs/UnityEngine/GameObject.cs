@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -73,7 +72,12 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (Component c in comps) if (c is T t) return t; return default; }
         public Component GetComponent(Type type) { foreach (Component c in comps) if (type.IsInstanceOfType(c)) return c; return null; }
-        public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
+        public T[] GetComponents<T>()
+        {
+            var list = new List<T>();
+            foreach (Component c in comps) if (c is T t) list.Add(t);
+            return list.ToArray();
+        }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -93,14 +97,14 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
-            Collect(list, includeInactive);
+            if (includeInactive || activeInHierarchy) Collect(list, includeInactive);
             return list.ToArray();
         }
         void Collect<T>(List<T> list, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) return;
-            list.AddRange(comps.OfType<T>());
-            foreach (Transform c in tr.kids) c.go.Collect(list, includeInactive);
+            for (int i = 0; i < comps.Count; i++) if (comps[i] is T t) list.Add(t);
+            List<Transform> kids = tr.kids;
+            for (int i = 0; i < kids.Count; i++) if (includeInactive || kids[i].go.selfActive) kids[i].go.Collect(list, includeInactive);
         }
 
         public T GetComponentInParent<T>()

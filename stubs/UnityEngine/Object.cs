@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         [NonSerialized] internal string objName = "";
         [NonSerialized] internal bool destroyed;
-        static int serial;
+        internal static int serial;
         [NonSerialized] internal readonly int id = ++serial;
 
         public virtual string name { get => objName; set => objName = value; }

@@ -10,6 +10,8 @@ namespace UnityEngine
         [NonSerialized] internal Transform parentT;
         [NonSerialized] internal List<Transform> kids = new List<Transform>();
         internal Vector3 lpos, lscale = Vector3.one, leuler;
+        [NonSerialized] Vector3 wpos, wscale;
+        [NonSerialized] bool dirty = true;   // world position/scale stale; a dirty transform's children are dirty too
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
         public int childCount => kids.Count;
@@ -27,6 +29,7 @@ namespace UnityEngine
             parentT?.kids.Remove(this);
             parentT = p;
             p?.kids.Add(this);
+            Moved();
             if (worldPositionStays)
             {
                 Vector3 ps = p == null ? Vector3.one : p.lossyScale;
@@ -40,20 +43,41 @@ namespace UnityEngine
 
         static float Div(float a, float b) => b == 0 ? a : a / b;
 
-        public Vector3 localPosition { get => lpos; set => lpos = value; }
-        public Vector3 localScale { get => lscale; set => lscale = value; }
-        public Vector3 lossyScale => parentT == null ? lscale : Vector3.Scale(parentT.lossyScale, lscale);
+        public Vector3 localPosition { get => lpos; set { lpos = value; Moved(); } }
+        public Vector3 localScale { get => lscale; set { lscale = value; Moved(); } }
+        public Vector3 lossyScale { get { Clean(); return wscale; } }
         /// <summary>World position: parents' positions and scales applied, rotation ignored.</summary>
         public Vector3 position
         {
-            get => parentT == null ? lpos : parentT.position + Vector3.Scale(parentT.lossyScale, lpos);
+            get { Clean(); return wpos; }
             set
             {
-                if (parentT == null) { lpos = value; return; }
-                Vector3 d = value - parentT.position, s = parentT.lossyScale;
-                lpos = new Vector3(Div(d.x, s.x), Div(d.y, s.y), Div(d.z, s.z));
+                if (parentT == null) lpos = value;
+                else
+                {
+                    Vector3 d = value - parentT.position, s = parentT.lossyScale;
+                    lpos = new Vector3(Div(d.x, s.x), Div(d.y, s.y), Div(d.z, s.z));
+                }
+                Moved();
             }
         }
+
+        void Moved()
+        {
+            if (dirty) return;
+            dirty = true;
+            foreach (Transform k in kids) k.Moved();
+        }
+
+        void Clean()
+        {
+            if (!dirty) return;
+            if (parentT == null) { wpos = lpos; wscale = lscale; }
+            else { parentT.Clean(); wpos = parentT.wpos + Vector3.Scale(parentT.wscale, lpos); wscale = Vector3.Scale(parentT.wscale, lscale); }
+            dirty = false;
+        }
+
+        internal override void AfterClone() { dirty = false; Moved(); }
 
         Vector3 WorldEuler => parentT == null ? leuler : parentT.WorldEuler + leuler;
         public Vector3 localEulerAngles { get => Quaternion.Wrap(leuler); set => leuler = Quaternion.Wrap(value); }
@@ -69,6 +93,7 @@ namespace UnityEngine
         /// <summary>Swaps this Transform for a RectTransform with the same place in the hierarchy.</summary>
         internal void BecomeRect()
         {
+            Moved();
             var r = new RectTransform { parentT = parentT, kids = kids, lpos = lpos, lscale = lscale, leuler = leuler, go = go };
             if (parentT != null) parentT.kids[parentT.kids.IndexOf(this)] = r;
             foreach (Transform k in kids) k.parentT = r;
