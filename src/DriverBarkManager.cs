@@ -42,12 +42,12 @@ public class DriverBarkManager
 
     public DriverBarkManager(List<CharacterBarkEntry> allEntries)
     {
-        this.allEntries = allEntries;
+        this.allEntries = new List<CharacterBarkEntry>(allEntries);
     }
 
     /// <summary>
-    /// Each returned entry is removed from the pool, so a remark is never repeated. Once the pool
-    /// is used up, the method returns null.
+    /// Each returned entry is removed from this manager's copy of the pool, so a remark is never
+    /// repeated within a race. Once the pool is used up, the method returns null.
     /// </summary>
     public CharacterBarkEntry GetEntry(BARK_TYPE type, UnitType unitType)
     {

@@ -168,6 +168,7 @@ public class RaceTests
         Key("DownArrow");
         Key("G");
         Assert.Equal(1, Car.laneIndex);
+        Assert.Empty(EngineHost.Exceptions);
     }
 
     [Fact]
@@ -260,6 +261,7 @@ public class RaceTests
         Assert.True(Shown("Canvas/Remark"));
         string text = Text("Canvas/Remark/Text");
         Assert.Contains(table, e => e.text == text && e.type == BARK_TYPE.GOOD && e.unitType == speaker.unitType.GetDescription());
+        Assert.Equal(table.Count, Assets.Load().GameData.ALL_CHARACTER_BARKS.Count);
         race.DoDriverBark(BARK_TYPE.BAD);
         Assert.Equal(text, Text("Canvas/Remark/Text"));
         Wait(3.8f);
@@ -333,5 +335,6 @@ public class RaceTests
         Assert.Equal(playerFirst, Shown("Canvas/End popup/Panel/Victory"));
         Assert.Equal(!playerFirst, Shown("Canvas/End popup/Panel/Defeat"));
         if (!nitro) Assert.False(playerFirst);
+        Assert.Empty(EngineHost.Exceptions);
     }
 }

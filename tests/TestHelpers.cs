@@ -15,6 +15,7 @@ public static class Play
     public static string Start()
     {
         EngineHost.Reset();
+        UnityEngine.Random.InitState(1);
         SavesDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Application.persistentDataPath = Host.SavesFolder(new[] { "--saves", SavesDir });
         return Capture(() => Host.Start(Assets.Load()));
