@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>The loaded assets: the game data and the track template, built once per process.</summary>
@@ -90,8 +89,8 @@ public static class Host
         EngineHost.SceneBuilt += OnSceneBuilt;
         Register("Startup", () => StartupScenes.BuildStartup(assets));
         Register("Menu", () => StartupScenes.BuildMenu(assets));
-        RegisterByName("Map", "MapScene", assets);
-        RegisterByName("Race", "RaceScene", assets);
+        Register("Map", () => MapScene.Build(assets));
+        Register("Race", () => RaceScene.Build(assets));
         Commands.Guard(() => EngineHost.LoadSceneNow("Startup"));
         Commands.Step();
     }
@@ -106,20 +105,6 @@ public static class Host
             build();
             Wiring.WireScene();
         });
-    }
-
-    /// <summary>Scene builders written apart (player/MapScene.cs, player/RaceScene.cs), found by name.</summary>
-    static void RegisterByName(string scene, string typeName, Assets assets)
-    {
-        MethodInfo build = typeof(Host).Assembly.GetType(typeName)?.GetMethod("Build", new[] { typeof(Assets) });
-        if (build == null)
-            EngineHost.RegisterScene(scene, () => Commands.Out.WriteLine("scene " + scene + " is not there yet"));
-        else
-            Register(scene, () =>
-            {
-                try { build.Invoke(null, new object[] { assets }); }
-                catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
-            });
     }
 
     /// <summary>Saves go to --saves DIR, else $GAME_SAVES, else saves/ next to the program.</summary>

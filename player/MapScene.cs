@@ -133,10 +133,10 @@ public static class MapScene
         Wiring.Set(eventManager, "choiceContainer", Wiring.Child(question, "Choices"));
 
         GameObject eliteButton = Wiring.Prefab("Elite", typeof(Button), typeof(EquipmentRenderer));
-        AddSounds(eliteButton);
+        Wiring.AddSounds(eliteButton);
         WithViews(eliteButton.GetComponent<EquipmentRenderer>());
         GameObject normal = Wiring.Prefab("Choice", typeof(Button), typeof(EventChoiceController));
-        AddSounds(normal);
+        Wiring.AddSounds(normal);
         GameObject withElites = Wiring.Prefab("EliteChoice", typeof(EventChoiceController));
         foreach (GameObject choice in new[] { normal, withElites })
         {
@@ -205,15 +205,8 @@ public static class MapScene
     {
         GameObject prefab = Wiring.Prefab(name, typeof(Button));
         Wiring.Child<Text>(prefab, "Text").text = text;
-        AddSounds(prefab);
+        Wiring.AddSounds(prefab);
         return prefab.GetComponent<Button>();
-    }
-
-    static void AddSounds(GameObject go)
-    {
-        ButtonSounds sounds = go.AddComponent<ButtonSounds>();
-        sounds.over = new SoundWithVariations { variations = new List<AudioClip> { Assets.Clip("over") } };
-        sounds.click = new SoundWithVariations { variations = new List<AudioClip> { Assets.Clip("click") } };
     }
 }
 

@@ -222,10 +222,16 @@ public static class Wiring
     public static Button SoundButton(GameObject parent, string name, UnityAction onClick, string text = null)
     {
         var button = Button(parent, name, onClick, text);
-        var sounds = button.gameObject.AddComponent<ButtonSounds>();
+        AddSounds(button.gameObject);
+        return button;
+    }
+
+    /// <summary>ButtonSounds whose hover and click packs hold one clip each.</summary>
+    public static void AddSounds(GameObject go)
+    {
+        var sounds = go.AddComponent<ButtonSounds>();
         sounds.over = new SoundWithVariations { variations = new List<AudioClip> { Assets.Clip("over") } };
         sounds.click = new SoundWithVariations { variations = new List<AudioClip> { Assets.Clip("click") } };
-        return button;
     }
 
     public static void OnClick(Button button, UnityAction action) => button.onClick.AddListener(action);

@@ -11,7 +11,6 @@ public class MapPagesTests
     const string Tips = "Map/Canvas/Tooltips/";
 
     static PlayerProfileModel Profile => Object.FindObjectOfType<MapManager>().playerProfile;
-    static string Txt(string path) => Play.Find<Text>(path).text;
     static CharacterOrVehicleInstance Shown(string path) => Play.Find<EquipmentRenderer>(path).driverOrCarInstance;
     static int Children(string path) => Play.Find(path).transform.childCount;
     static string Key(CoreTrait trait) => trait.GetDescription();
@@ -34,11 +33,11 @@ public class MapPagesTests
         var drivers = Profile.characters;
         Assert.True(Play.Find(P + "DriversManager").activeSelf);
         Assert.Equal(drivers.Count, Children(P + "DriversManager/Drivers"));
-        Assert.Equal("Vacant", Txt(P + "DriversManager/Slots/2/textLabel"));
+        Assert.Equal("Vacant", Play.Text(P + "DriversManager/Slots/2/textLabel"));
 
         Play.Run("click " + P + "DriversManager/Slots/2", "click " + P + "DriversManager/Drivers/3");
         Assert.Same(drivers[3], Profile.eliteCharacters[2]);
-        Assert.Equal(drivers[3].getName(), Txt(P + "DriversManager/Slots/2/textLabel"));
+        Assert.Equal(drivers[3].getName(), Play.Text(P + "DriversManager/Slots/2/textLabel"));
         Assert.Same(drivers[3], Play.Find<MapEliteCharacter>("Map/Canvas/Favourites/Fav2").characterInstance);
 
         // The same driver picked for another slot leaves the first one.
@@ -49,10 +48,10 @@ public class MapPagesTests
 
         Play.Run("hover " + P + "DriversManager/Drivers/1");
         CharacterInstance hovered = drivers[1];
-        Assert.Equal(hovered.getName(), Txt(Tips + "DriverTooltip(Clone)/title"));
-        Assert.Equal(hovered.level + " hobo", Txt(Tips + "DriverTooltip(Clone)/details"));
-        Assert.Equal(hovered.RemainingHealth + " / " + hovered.MaxHealth, Txt(Tips + "DriverTooltip(Clone)/hpValues"));
-        Assert.Equal(hovered.Experience + " / " + hovered.MaxExperience, Txt(Tips + "DriverTooltip(Clone)/xpValues"));
+        Assert.Equal(hovered.getName(), Play.Text(Tips + "DriverTooltip(Clone)/title"));
+        Assert.Equal(hovered.level + " hobo", Play.Text(Tips + "DriverTooltip(Clone)/details"));
+        Assert.Equal(hovered.RemainingHealth + " / " + hovered.MaxHealth, Play.Text(Tips + "DriverTooltip(Clone)/hpValues"));
+        Assert.Equal(hovered.Experience + " / " + hovered.MaxExperience, Play.Text(Tips + "DriverTooltip(Clone)/xpValues"));
         Play.Run("leave " + P + "DriversManager/Drivers/1");
         Assert.Equal(0, Children("Map/Canvas/Tooltips"));
 
@@ -94,10 +93,10 @@ public class MapPagesTests
         var icons = Play.Find(page + "WheelsAbilities").GetComponentsInChildren<PageAbilityIcon>();
         for (int i = 0; i < icons.Length; i++)
             Assert.Equal(i < wheels.Count ? wheels.GetKeys()[i] : null, icons[i].traitKeyname);
-        Assert.Equal(driver.RemainingHealth + " / " + driver.MaxHealth, Txt(page + "healthLabel"));
-        Assert.Equal(driver.Loyalty + " / " + driver.MaxLoyalty, Txt(page + "loyaltyLabel"));
-        Assert.Equal(driver.Experience + " / " + driver.MaxExperience, Txt(page + "experienceLabel"));
-        Assert.Equal(driver.level.ToString(), Txt(page + "levelLabel"));
+        Assert.Equal(driver.RemainingHealth + " / " + driver.MaxHealth, Play.Text(page + "healthLabel"));
+        Assert.Equal(driver.Loyalty + " / " + driver.MaxLoyalty, Play.Text(page + "loyaltyLabel"));
+        Assert.Equal(driver.Experience + " / " + driver.MaxExperience, Play.Text(page + "experienceLabel"));
+        Assert.Equal(driver.level.ToString(), Play.Text(page + "levelLabel"));
     }
 
     [Fact]
@@ -114,15 +113,15 @@ public class MapPagesTests
         Play.Run("click " + page + "Slots/HAT");
         Assert.Equal(hats.Count - 1, Children(page + "Items/List"));
         Play.Run("hover " + page + "Items/List/0");
-        Assert.Equal(hats[1].getName(), Txt(Tips + "ItemTooltip(Clone)/title"));
-        Assert.Equal(hats[1].GetDescription(), Txt(Tips + "ItemTooltip(Clone)/description"));
+        Assert.Equal(hats[1].getName(), Play.Text(Tips + "ItemTooltip(Clone)/title"));
+        Assert.Equal(hats[1].GetDescription(), Play.Text(Tips + "ItemTooltip(Clone)/description"));
 
         Play.Run("click " + page + "Items/List/0");
         Assert.Same(hats[1], driver.GetItemFromSlot(EquipmentSlot.HAT));
         Assert.Contains(oldHat, Profile.items.ToList());
         Assert.DoesNotContain(hats[1], Profile.items.ToList());
         Play.Run("hover " + page + "Slots/HAT");
-        Assert.Equal(hats[1].getName(), Txt(Tips + "ItemTooltip(Clone)/title"));
+        Assert.Equal(hats[1].getName(), Play.Text(Tips + "ItemTooltip(Clone)/title"));
     }
 
     [Fact]
@@ -169,7 +168,7 @@ public class MapPagesTests
         driver.ApplyDamage(3);
         Play.Run(heal);
         Assert.Equal((4u, 9u, 2u), (profile.cash, profile.ownedMedkits, driver.GetDamage()));
-        Assert.Equal(driver.RemainingHealth + " / " + driver.MaxHealth, Txt(P + "DriverProfile/healthLabel"));
+        Assert.Equal(driver.RemainingHealth + " / " + driver.MaxHealth, Play.Text(P + "DriverProfile/healthLabel"));
 
         profile.cash = 0;
         Play.Run(heal);
@@ -216,13 +215,13 @@ public class MapPagesTests
         Assert.Same(car, Shown(P + "CarProfile/View"));
         var origin = car.GetCombinedTraits().GetKeys().Select(data.GetTraitFrom)
             .Where(t => !t.isCore && t.canSpawnOnVehicle && t.description == "origin").OrderBy(t => t.displaySort).Select(t => t.name);
-        Assert.Equal(string.Join(" ", origin), Txt(P + "CarProfile/Origin"));
+        Assert.Equal(string.Join(" ", origin), Play.Text(P + "CarProfile/Origin"));
 
         car.ApplyDamage(2);
         profile.cash = 7;
         Play.Run("click " + P + "CarProfile/Repair");
         Assert.Equal((2u, 14u, 1u), (profile.cash, profile.ownedRepairKits, car.GetDamage()));
-        Assert.Equal(car.RemainingHealth + " / " + car.MaxHealth, Txt(P + "CarProfile/healthLabel"));
+        Assert.Equal(car.RemainingHealth + " / " + car.MaxHealth, Play.Text(P + "CarProfile/healthLabel"));
         Play.Run("click " + P + "CarProfile/Repair");
         Assert.Equal((2u, 1u), (profile.cash, car.GetDamage()));
 
@@ -244,9 +243,9 @@ public class MapPagesTests
         CharacterInstance driver = profile.shopCharacters[1];
         TraitSet traits = driver.GetCombinedTraits();
         Assert.Same(driver, Shown(shop + "Driver"));
-        Assert.Equal(GameDataProvider.GetMaxSpeedFromLevel(traits.GetValue(Key(CoreTrait.CORE_MAX_SPEED))) + " mph", Txt(shop + "driverMaxSpeed"));
-        Assert.Equal(GameDataProvider.GetCooldownReduction(traits.GetValue(Key(CoreTrait.CORE_COOLDOWN_REFRESH))) + "%", Txt(shop + "driverCooldown"));
-        Assert.Equal("(" + driver.level + " CASH)", Txt(shop + "driverCost"));
+        Assert.Equal(GameDataProvider.GetMaxSpeedFromLevel(traits.GetValue(Key(CoreTrait.CORE_MAX_SPEED))) + " mph", Play.Text(shop + "driverMaxSpeed"));
+        Assert.Equal(GameDataProvider.GetCooldownReduction(traits.GetValue(Key(CoreTrait.CORE_COOLDOWN_REFRESH))) + "%", Play.Text(shop + "driverCooldown"));
+        Assert.Equal("(" + driver.level + " CASH)", Play.Text(shop + "driverCost"));
         profile.cash = 50;
         Play.Run("click " + shop + "Hire");
         Assert.Equal(50u - (uint)driver.level, profile.cash);
@@ -256,7 +255,7 @@ public class MapPagesTests
         Play.Run("click " + shop + "Cars/2");
         VehicleInstance car = profile.shopVehicles[2];
         int price = car.GetCombinedTraits().GetValues().Sum();
-        Assert.Equal("(" + price + " CASH)", Txt(shop + "carCost"));
+        Assert.Equal("(" + price + " CASH)", Play.Text(shop + "carCost"));
         profile.cash = 100;
         Play.Run("click " + shop + "Buy");
         Assert.Equal(100u - (uint)price, profile.cash);
@@ -265,8 +264,8 @@ public class MapPagesTests
         profile.shopCharacters.Clear();
         profile.shopVehicles.Clear();
         Play.Run("click Map/Canvas/HUD/Shop");
-        Assert.Equal("Nobody here", Txt(shop + "Driver/textLabel"));
-        Assert.Equal("Nothing here", Txt(shop + "Car/textLabel"));
+        Assert.Equal("Nobody here", Play.Text(shop + "Driver/textLabel"));
+        Assert.Equal("Nothing here", Play.Text(shop + "Car/textLabel"));
         Assert.False(Play.Find(shop + "Hire").activeSelf);
         Assert.False(Play.Find(shop + "Buy").activeSelf);
     }
@@ -278,19 +277,19 @@ public class MapPagesTests
         var profile = Profile;
         string rm = P + "RaceManager/";
         RaceInstance race = profile.races[0];
-        Assert.Equal(race.title, Txt(rm + "trackTitleTextField"));
-        Assert.Equal(race.rewards.cash.ToString(), Txt(rm + "trackRewardCashValue"));
+        Assert.Equal(race.title, Play.Text(rm + "trackTitleTextField"));
+        Assert.Equal(race.rewards.cash.ToString(), Play.Text(rm + "trackRewardCashValue"));
         Assert.Equal(race.rewards.items.Count, Children(rm + "Rewards"));
 
         Play.Run("click " + rm + "PrevRace");
         race = profile.races[profile.races.Count - 1];
-        Assert.Equal(race.description, Txt(rm + "trackDescriptionTextField"));
+        Assert.Equal(race.description, Play.Text(rm + "trackDescriptionTextField"));
         Play.Run("click " + rm + "PrevCar");
         VehicleInstance car = profile.vehicles[profile.vehicles.Count - 1];
         Assert.Same(car, Shown(rm + "Car"));
-        Assert.Equal(car.RemainingHealth + " / " + car.MaxHealth, Txt(rm + "vehicleHealthValue"));
+        Assert.Equal(car.RemainingHealth + " / " + car.MaxHealth, Play.Text(rm + "vehicleHealthValue"));
         CharacterInstance driver = profile.characters[0];
-        Assert.Equal(driver.Experience + " / " + driver.MaxExperience, Txt(rm + "characterExperienceValue"));
+        Assert.Equal(driver.Experience + " / " + driver.MaxExperience, Play.Text(rm + "characterExperienceValue"));
 
         uint actions = profile.calendarModel.actionsRemaining;
         Play.Find<Button>(rm + "Start").onClick.Invoke();
@@ -347,9 +346,9 @@ public class MapPagesTests
 
         Play.Run("click Map/Canvas/HUD/Home", "click Map/Canvas/Folder/Bookmarks/5");
         string rm = P + "RaceManager/";
-        Assert.Equal("5", Txt(rm + "cooldownTextCharacter"));
-        Assert.Equal("10", Txt(rm + "cooldownTextVehicle"));
-        Assert.Equal("-10%", Txt(rm + "cooldownTextCombined"));
+        Assert.Equal("5", Play.Text(rm + "cooldownTextCharacter"));
+        Assert.Equal("10", Play.Text(rm + "cooldownTextVehicle"));
+        Assert.Equal("-10%", Play.Text(rm + "cooldownTextCombined"));
         Assert.True(Play.Find<Image>(rm + "cooldownArrowVehicle").enabled);
         Assert.False(Play.Find<Image>(rm + "cooldownArrowCharacter").enabled);
     }

@@ -14,7 +14,6 @@ public class MapTests
 
     static MapManager Map => Object.FindObjectOfType<MapManager>();
     static PlayerProfileModel Profile => Map.playerProfile;
-    static string Text(string path) => Play.Find<Text>(path).text;
     static bool Active(string path) => Play.Find(path).activeInHierarchy;
     static uint Spent => Profile.calendarModel.days * CalendarModel.ACTIONS_PER_DAY - Profile.calendarModel.actionsRemaining;
 
@@ -57,10 +56,10 @@ public class MapTests
     public void ClockArmSpendsAnActionAndLabelsFollowTheProfile()
     {
         Play.ToMap();
-        Assert.Equal("12", Text(C + "HUD/Cash"));
-        Assert.Equal("23", Text(C + "HUD/Infamy"));
-        Assert.Equal("Week: 2", Text(C + "HUD/Week"));
-        Assert.Equal("Day: 4", Text(C + "HUD/Day"));
+        Assert.Equal("12", Play.Text(C + "HUD/Cash"));
+        Assert.Equal("23", Play.Text(C + "HUD/Infamy"));
+        Assert.Equal("Week: 2", Play.Text(C + "HUD/Week"));
+        Assert.Equal("Day: 4", Play.Text(C + "HUD/Day"));
 
         Play.Run("click " + C + "HUD/ClockArm");
         Profile.cash = 40;
@@ -69,8 +68,8 @@ public class MapTests
 
         Assert.Equal(2u, Profile.calendarModel.actionsRemaining);
         Assert.Equal(90f, Play.Find(C + "HUD/ClockArm").transform.localEulerAngles.z);
-        Assert.Equal("40", Text(C + "HUD/Cash"));
-        Assert.Equal("2", Text(C + "HUD/Infamy"));
+        Assert.Equal("40", Play.Text(C + "HUD/Cash"));
+        Assert.Equal("2", Play.Text(C + "HUD/Infamy"));
     }
 
     [Fact]
@@ -87,7 +86,7 @@ public class MapTests
 
         Assert.Equal(11u, Profile.calendarModel.days);
         Assert.Equal(CalendarModel.ACTIONS_PER_DAY, Profile.calendarModel.actionsRemaining);
-        Assert.Equal("Day: 3", Text(C + "HUD/Day"));
+        Assert.Equal("Day: 3", Play.Text(C + "HUD/Day"));
         Assert.Equal(3, Profile.races.Count);
         Assert.Equal(5, Profile.events.Count);
         Assert.Empty(Profile.races.GetValues().Intersect(races));
@@ -108,8 +107,8 @@ public class MapTests
 
         Play.Run("click " + C + "HUD/ClockArm");
 
-        Assert.Equal("Week: 3", Text(C + "HUD/Week"));
-        Assert.Equal("Day: 7", Text(C + "HUD/Day"));
+        Assert.Equal("Week: 3", Play.Text(C + "HUD/Week"));
+        Assert.Equal("Day: 7", Play.Text(C + "HUD/Day"));
         Assert.NotEqual(weekly, Profile.calendarModel.GetWeeklyEventName());
         Assert.Equal(3, Profile.shopCharacters.Count);
         Assert.Equal(3, Profile.shopVehicles.Count);
@@ -184,8 +183,8 @@ public class MapTests
         Play.Run("click " + PathOf(marker.transform));
 
         Assert.True(Active(C + "Event/Question"));
-        Assert.Equal(ev.eventEntry.title, Text(C + "Event/Title"));
-        Assert.Equal(ev.eventEntry.description, Text(C + "Event/Question/Description"));
+        Assert.Equal(ev.eventEntry.title, Play.Text(C + "Event/Title"));
+        Assert.Equal(ev.eventEntry.description, Play.Text(C + "Event/Question/Description"));
         var choices = Children(C + "Event/Question/Choices");
         Assert.InRange(choices.Count, 1, 3);
         Assert.Equal("1)", TextOf(choices[0], "Number"));
@@ -197,10 +196,10 @@ public class MapTests
 
         Assert.False(Active(C + "Event/Question"));
         Assert.True(Active(C + "Event/Answer"));
-        Assert.InRange(int.Parse(Text(C + "Event/Answer/YourRoll")), 1, 19);
-        Assert.InRange(int.Parse(Text(C + "Event/Answer/EnemyRoll")), 1, System.Math.Max(1, choice.dc - 1));
+        Assert.InRange(int.Parse(Play.Text(C + "Event/Answer/YourRoll")), 1, 19);
+        Assert.InRange(int.Parse(Play.Text(C + "Event/Answer/EnemyRoll")), 1, System.Math.Max(1, choice.dc - 1));
         EventResult result = choice.resultsWin.Concat(choice.resultsLose)
-            .First(r => r.description.Replace("<br>", "\n") == Text(C + "Event/Answer/Text"));
+            .First(r => r.description.Replace("<br>", "\n") == Play.Text(C + "Event/Answer/Text"));
         Assert.Equal(result.rewardsAndPenalties.Count(r => r.type != EventResultType.LOYALTY), Children(C + "Event/Answer/Rows").Count);
 
         uint spent = Spent;
@@ -222,7 +221,7 @@ public class MapTests
             (EventResultType.EVENT, "1"), (EventResultType.SHOP_CAR, "1"), (EventResultType.SHOP_DRIVER, "1"),
             (EventResultType.ITEM, "hat")));
 
-        Assert.Equal("Won\nbig", Text(C + "Event/Answer/Text"));
+        Assert.Equal("Won\nbig", Play.Text(C + "Event/Answer/Text"));
         Assert.Equal(new[] { "Cash +5", "Infamy -30", "Turns +1", "XP +4", "Medkits -50", "Repairkits +2", "New Race!",
             "New Event!", "New shop car!", "New shop driver!" }, rows.Take(10).Select(r => r.label.text));
         Assert.Equal(11, rows.Count);
@@ -322,8 +321,8 @@ public class MapTests
 
         Assert.True(Active(C + "Event/Fishing"));
         Assert.False(Active(C + "Event/Question"));
-        EventResult result = Assets.Load().GameData.ALL_FISHING_EVENTS.First(r => r.title == Text(C + "Event/Title")
-            && r.description.Replace("<br>", "\n") == Text(C + "Event/Fishing/Text"));
+        EventResult result = Assets.Load().GameData.ALL_FISHING_EVENTS.First(r => r.title == Play.Text(C + "Event/Title")
+            && r.description.Replace("<br>", "\n") == Play.Text(C + "Event/Fishing/Text"));
         var effects = result.rewardsAndPenalties.Where(r => r.type != EventResultType.LOYALTY).ToList();
         Assert.Equal(effects.Count, Children(C + "Event/Fishing/Rows").Count);
         int cashChange = effects.Where(e => e.type == EventResultType.CASH).Sum(e => int.Parse(e.value));
@@ -372,14 +371,14 @@ public class MapTests
         Play.Run("wait 0.02");
         string home = C + "Folder/Pages/Home/";
 
-        Assert.Equal("12", Text(home + "cashLabel"));
-        Assert.Equal("23", Text(home + "infamyLabel"));
-        Assert.Equal("4 / 10", Text(home + "medicalKitsValue"));
-        Assert.Equal("15 / 15", Text(home + "repairKitsValue"));
-        Assert.Equal("10 / 20", Text(home + "storageDrivers"));
-        Assert.Equal("10 / 20", Text(home + "storageCars"));
-        Assert.Equal(Profile.calendarModel.GetWeeklyEventName(), Text(home + "weeklyEventLabel"));
-        Assert.Equal(Profile.calendarModel.GetWeeklyEventDescription(), Text(home + "weeklyEventDescription"));
+        Assert.Equal("12", Play.Text(home + "cashLabel"));
+        Assert.Equal("23", Play.Text(home + "infamyLabel"));
+        Assert.Equal("4 / 10", Play.Text(home + "medicalKitsValue"));
+        Assert.Equal("15 / 15", Play.Text(home + "repairKitsValue"));
+        Assert.Equal("10 / 20", Play.Text(home + "storageDrivers"));
+        Assert.Equal("10 / 20", Play.Text(home + "storageCars"));
+        Assert.Equal(Profile.calendarModel.GetWeeklyEventName(), Play.Text(home + "weeklyEventLabel"));
+        Assert.Equal(Profile.calendarModel.GetWeeklyEventDescription(), Play.Text(home + "weeklyEventDescription"));
     }
 
     [Fact]

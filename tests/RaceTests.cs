@@ -50,7 +50,6 @@ public class RaceTests
         return Race;
     }
 
-    static string Text(string path) => Play.Find<Text>(path).text;
     static bool Shown(string path) => Play.Find(path) != null && Play.Find(path).activeInHierarchy;
     static float FinishX => Wiring.Get<Vector3>(Race, "finishPosition").x;
     static string Trait(AbilityController c) => Wiring.Get<string>(c, "abilityTrait");
@@ -116,15 +115,15 @@ public class RaceTests
             .Select(t => t.GetDescription()).ToArray();
         for (int i = 0; i < 4; i++)
         {
-            Assert.Equal((i + 1).ToString(), Text("Canvas/Abilities/Ability " + (i + 1) + "/triggerKeyLabel"));
+            Assert.Equal((i + 1).ToString(), Play.Text("Canvas/Abilities/Ability " + (i + 1) + "/triggerKeyLabel"));
             Assert.Equal(abilities[i], Trait(Abilities[i]));
         }
         Assert.Null(Trait(Special));
         Assert.False(Wiring.Get<Image>(Special, "icon").enabled);
 
-        Assert.Equal(crew.driverInstance.RemainingHealth.ToString(), Text("Canvas/Crew/Driver/HP"));
-        Assert.Equal(crew.shotgunInstance.RemainingHealth.ToString(), Text("Canvas/Crew/Shotgun/HP"));
-        Assert.Equal(crew.supportInstance.RemainingHealth.ToString(), Text("Canvas/Crew/Support/HP"));
+        Assert.Equal(crew.driverInstance.RemainingHealth.ToString(), Play.Text("Canvas/Crew/Driver/HP"));
+        Assert.Equal(crew.shotgunInstance.RemainingHealth.ToString(), Play.Text("Canvas/Crew/Shotgun/HP"));
+        Assert.Equal(crew.supportInstance.RemainingHealth.ToString(), Play.Text("Canvas/Crew/Support/HP"));
         Assert.Same(crew.supportInstance, Play.Find<EquipmentRenderer>("Canvas/Crew/Support/Avatar").driverOrCarInstance);
     }
 
@@ -137,10 +136,10 @@ public class RaceTests
         float startX = Car.transform.position.x;
         Wait(3);
         Assert.True(Car.currentSpeed > 3 && Car.transform.position.x > startX + 3);
-        Assert.InRange(int.Parse(Text("Canvas/Speed/Value")), Car.currentSpeed * 11.5f - 2, Car.currentSpeed * 11.5f);
+        Assert.InRange(int.Parse(Play.Text("Canvas/Speed/Value")), Car.currentSpeed * 11.5f - 2, Car.currentSpeed * 11.5f);
         Assert.DoesNotContain(Rivals, r => r.isNitroActivated);
         Assert.All(Rivals, r => Assert.True(r.currentSpeed > Car.currentSpeed));
-        Assert.Equal("4", Text("Canvas/Progress/Position"));
+        Assert.Equal("4", Play.Text("Canvas/Progress/Position"));
         float fill = Play.Find<Image>("Canvas/Progress/Bar").fillAmount;
         Assert.InRange(fill, 0.5f, 0.99f);
         Assert.Equal(400 * (1 - fill), Play.Find("Canvas/Progress/Markers/Player").GetComponent<RectTransform>().anchoredPosition.x, 1);
@@ -259,11 +258,11 @@ public class RaceTests
         var speaker = (CharacterInstance)Play.Find<EquipmentRenderer>("Canvas/Remark/Speaker").driverOrCarInstance;
         Assert.Contains(speaker, new[] { crew.driverInstance, crew.shotgunInstance, crew.supportInstance });
         Assert.True(Shown("Canvas/Remark"));
-        string text = Text("Canvas/Remark/Text");
+        string text = Play.Text("Canvas/Remark/Text");
         Assert.Contains(table, e => e.text == text && e.type == BARK_TYPE.GOOD && e.unitType == speaker.unitType.GetDescription());
         Assert.Equal(table.Count, Assets.Load().GameData.ALL_CHARACTER_BARKS.Count);
         race.DoDriverBark(BARK_TYPE.BAD);
-        Assert.Equal(text, Text("Canvas/Remark/Text"));
+        Assert.Equal(text, Play.Text("Canvas/Remark/Text"));
         Wait(3.8f);
         Assert.True(Shown("Canvas/Remark"));
         Wait(0.3f);
@@ -285,10 +284,10 @@ public class RaceTests
         Assert.False(Shown("Canvas/End popup/Panel/Defeat"));
         Assert.Equal(cash + (uint)(rewards.cash + collected.cash), Game.GetCurrentProfile().cash);
         Assert.Equal(infamy + (uint)rewards.infamy, Saved().infamy);
-        Assert.Equal("+" + rewards.infamy, Text("Canvas/End popup/Panel/Infamy"));
-        Assert.Equal("+" + rewards.cash, Text("Canvas/End popup/Panel/Race rewards/Cash"));
-        Assert.Equal("+" + collected.cash, Text("Canvas/End popup/Panel/Collected/Cash"));
-        Assert.Equal("Lap time: 00:00:01", Text("Canvas/End popup/Panel/Lap time"));
+        Assert.Equal("+" + rewards.infamy, Play.Text("Canvas/End popup/Panel/Infamy"));
+        Assert.Equal("+" + rewards.cash, Play.Text("Canvas/End popup/Panel/Race rewards/Cash"));
+        Assert.Equal("+" + collected.cash, Play.Text("Canvas/End popup/Panel/Collected/Cash"));
+        Assert.Equal("Lap time: 00:00:01", Play.Text("Canvas/End popup/Panel/Lap time"));
         Assert.Equal(rewards.items.Count + collected.items.Count, Play.Find("Canvas/End popup/Panel/Items").transform.childCount);
         float x = Car.transform.position.x;
         Wait(1);
@@ -320,7 +319,7 @@ public class RaceTests
         uint cash = Game.GetCurrentProfile().cash;
         Play.Run("click Canvas/End popup/Panel/Back to map");
         Assert.Equal("Map", EngineHost.SceneName);
-        Assert.Equal(cash.ToString(), Text("Map/Canvas/HUD/Cash"));
+        Assert.Equal(cash.ToString(), Play.Text("Map/Canvas/HUD/Cash"));
     }
 
     [Theory]

@@ -44,4 +44,7 @@ public static class Play
     public static GameObject Find(string path) => Commands.Find(path);
 
     public static T Find<T>(string path) where T : Component => Commands.Find(path)?.GetComponent<T>();
+
+    /// <summary>The text of the Text at path.</summary>
+    public static string Text(string path) => Find<UnityEngine.UI.Text>(path).text;
 }
