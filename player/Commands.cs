@@ -157,6 +157,8 @@ public static class Commands
         {
             foreach (var root in EngineHost.RootObjects())
                 if (root != null && root.activeSelf) ShowTree(root, 0, sb);
+            sb.Append("cursor: ").Append(Cursor.current == null ? "none" : Cursor.current.name)
+                .Append(", sound: ").Append(AudioSource.lastPlayed == null ? "none" : AudioSource.lastPlayed.name).Append('\n');
         }
         else
         {
@@ -166,7 +168,10 @@ public static class Commands
                 Out.WriteLine("no object: " + path);
                 return;
             }
-            sb.Append(Line(go, 0)).Append(go.activeInHierarchy ? "" : " (inactive)").Append('\n');
+            Vector3 at = go.transform.position;
+            float z = go.transform.eulerAngles.z;
+            sb.Append(Line(go, 0)).Append(go.activeInHierarchy ? "" : " (inactive)")
+                .Append(FormattableString.Invariant($" at ({at.x:0.##}, {at.y:0.##})")).Append(z != 0 ? FormattableString.Invariant($" rotated {z:0.##}") : "").Append('\n');
             foreach (var c in Children(go))
                 if (c.activeSelf) ShowTree(c, 1, sb);
         }

@@ -83,7 +83,9 @@ public static class MapScene
         for (int i = 0; i < 5; i++)
         {
             Button fav = Wiring.SoundButton(favourites, "Fav" + i, null);
-            WithViews(fav.gameObject.AddComponent<EquipmentRenderer>());
+            EquipmentRenderer favView = fav.gameObject.AddComponent<EquipmentRenderer>();
+            WithViews(favView);
+            Wiring.LeaveUnset(favView, "textLabel");
             Wiring.Set(fav.gameObject.AddComponent<MapEliteCharacter>(), "tooltipPrefab", eliteTooltip);
         }
 

@@ -21,6 +21,7 @@ public static class Wiring
     static readonly List<GameObject> builtPrefabs = new List<GameObject>();
     static readonly HashSet<object> keptRoots = new HashSet<object>(ReferenceEqualityComparer.Instance);
     static readonly HashSet<object> wired = new HashSet<object>(ReferenceEqualityComparer.Instance);
+    static readonly HashSet<(object, string)> leftUnset = new HashSet<(object, string)>();
     static List<GameObject> sceneRoots = new List<GameObject>();
     static int depth;
 
@@ -30,6 +31,7 @@ public static class Wiring
         prefabs.Clear();
         builtPrefabs.Clear();
         wired.Clear();
+        leftUnset.Clear();
         keptRoots.Clear();
         foreach (var go in EngineHost.RootObjects()) keptRoots.Add(go);
     }
@@ -75,7 +77,7 @@ public static class Wiring
         for (var t = type; t != null && t.Assembly == GameAssembly; t = t.BaseType)
             foreach (var f in t.GetFields(AllInstance))
             {
-                if (!IsSerialized(f) || !IsUnset(f.GetValue(target))) continue;
+                if (!IsSerialized(f) || !IsUnset(f.GetValue(target)) || leftUnset.Contains((target, f.Name))) continue;
                 object value;
                 try { value = Make(f.FieldType, f.Name, owner, inProgress); }
                 catch (Exception e) { Console.Error.WriteLine("wiring " + type.Name + "." + f.Name + ": " + e.Message); continue; }
@@ -108,7 +110,7 @@ public static class Wiring
             FillFields(so, ft, owner, inProgress);
             return so;
         }
-        if (ft == typeof(Texture2D)) return new Texture2D(1, 1);
+        if (ft == typeof(Texture2D)) return new Texture2D(1, 1) { name = name };
         if (ft == typeof(AudioClip)) return Assets.Clip(name);
         if (ft == typeof(string)) return "";
         if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
@@ -247,6 +249,9 @@ public static class Wiring
     }
 
     /// <summary>Sets any instance field (private or protected included, base classes too).</summary>
+    /// <summary>Keeps the filler off one field that the layout leaves empty.</summary>
+    public static void LeaveUnset(object target, string field) => leftUnset.Add((target, field));
+
     public static void Set(object target, string field, object value) => FindField(target.GetType(), field).SetValue(target, value);
 
     public static T Get<T>(object target, string field) => (T)FindField(target.GetType(), field).GetValue(target);

@@ -49,6 +49,7 @@ public static class GenericHelper
     public static T GetRandomEnum<T>() where T : struct, Enum
     {
         T[] values = GetAllEnumValues<T>();
-        return values[UnityEngine.Random.Range(0, values.Length)];
+        int count = values[values.Length - 1].ToString() == "COUNT" ? values.Length - 1 : values.Length;
+        return values[UnityEngine.Random.Range(0, count)];
     }
 }

@@ -130,6 +130,7 @@ public class RaceManager : MonoBehaviour
         {
             playerProfile = manager.GetCurrentProfile();
             raceModel = playerProfile.selectedRaceModel;
+            raceModel.collectedRewards = new CurrencyPackage();
             characterAndCarInstance = playerProfile.characterAndVehicleInstance;
         }
 

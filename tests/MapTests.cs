@@ -114,6 +114,17 @@ public class MapTests
         Assert.Equal(3, Profile.shopVehicles.Count);
         Assert.Empty(Profile.shopCharacters.Intersect(shopDrivers));
         Assert.Empty(Profile.shopVehicles.Intersect(shopCars));
+
+        // Over many week turns the event is never NOTHING or the trailing COUNT.
+        for (int i = 0; i < 40; i++)
+        {
+            Wiring.Set(Profile.calendarModel, "_days", 13u);
+            Wiring.Set(Profile.calendarModel, "_actionsRemaining", 1u);
+            Play.Run("click " + C + "HUD/ClockArm");
+            var drawn = Wiring.Get<WeeklyRandomEvents>(Profile.calendarModel, "eventUid");
+            Assert.NotEqual(WeeklyRandomEvents.NOTHING, drawn);
+            Assert.NotEqual(WeeklyRandomEvents.COUNT, drawn);
+        }
     }
 
     [Fact]

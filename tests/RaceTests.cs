@@ -311,6 +311,30 @@ public class RaceTests
     }
 
     [Fact]
+    public void RunningTheSameRaceAgainCreditsOnlyWhatThatRunCollected()
+    {
+        var first = StartRace(viaPage: true);
+        RaceInstance raced = first.raceModel;
+        first.Collect(new CurrencyPackage { cash = 500 });
+        Car.transform.localPosition = new Vector3(FinishX + 0.01f, Car.transform.localPosition.y);
+        Wait(0.1f);
+        Play.Run("click Canvas/End popup/Panel/Back to map");
+        var marker = Play.Find("Map/Canvas/MapView/Markers").GetComponentsInChildren<MapMarker>().First(m => m.raceInstance == raced);
+        uint cash = Game.GetCurrentProfile().cash;
+
+        Play.Run("click Map/Canvas/MapView/Markers/" + marker.name, "click Map/Canvas/Folder/Pages/RaceManager/Start");
+        Assert.Same(raced, Race.raceModel);
+        Race.Collect(new CurrencyPackage { cash = 3 });
+        Car.transform.localPosition = new Vector3(FinishX + 0.01f, Car.transform.localPosition.y);
+        Wait(0.1f);
+
+        int collected = raced.collectedRewards.cash;
+        Assert.InRange(collected, 3, 499);
+        Assert.Equal("+" + collected, Play.Text("Canvas/End popup/Panel/Collected/Cash"));
+        Assert.Equal(cash + (uint)(raced.rewards.cash + collected), Game.GetCurrentProfile().cash);
+    }
+
+    [Fact]
     public void Job8_BackToMap_ShowsTheCreditedCash()
     {
         StartRace();

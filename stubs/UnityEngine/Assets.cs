@@ -126,10 +126,12 @@ namespace UnityEngine
         public bool loop;
         /// <summary>Every clip started, for whoever wants to hear what was played.</summary>
         [NonSerialized] public List<AudioClip> played = new List<AudioClip>();
+        /// <summary>The clip any source started last.</summary>
+        public static AudioClip lastPlayed;
         [NonSerialized] float until = -1;
         /// <summary>True from a play until Stop, or until the clip's length has passed when it has one.</summary>
         public bool isPlaying => until >= 0 && Time.time < until;
-        void Begin(AudioClip c) { played.Add(c); until = c != null && c.length > 0 && !loop ? Time.time + c.length : float.MaxValue; }
+        void Begin(AudioClip c) { played.Add(c); lastPlayed = c; until = c != null && c.length > 0 && !loop ? Time.time + c.length : float.MaxValue; }
         public void Play() => Begin(clip);
         public void PlayOneShot(AudioClip c) => Begin(c);
         public void PlayOneShot(AudioClip c, float volumeScale) => Begin(c);
