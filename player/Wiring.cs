@@ -248,10 +248,10 @@ public static class Wiring
         throw new MissingFieldException(type.Name, field);
     }
 
-    /// <summary>Sets any instance field (private or protected included, base classes too).</summary>
     /// <summary>Keeps the filler off one field that the layout leaves empty.</summary>
     public static void LeaveUnset(object target, string field) => leftUnset.Add((target, field));
 
+    /// <summary>Sets any instance field (private or protected included, base classes too).</summary>
     public static void Set(object target, string field, object value) => FindField(target.GetType(), field).SetValue(target, value);
 
     public static T Get<T>(object target, string field) => (T)FindField(target.GetType(), field).GetValue(target);

@@ -42,7 +42,7 @@ namespace UnityEngine
             objects.Clear(); colliders.Clear(); edges.Clear(); bodies.Clear(); coroutines.Clear(); pendingStart.Clear();
             foreach (List<MonoBehaviour> list in receivers.Values) list.Clear();
             pendingDestroy.Clear(); scenes.Clear(); touching.Clear(); Exceptions.Clear();
-            pendingScene = null; building = false; suppress = 0; AfterBuild = null; SceneBuilt = null;
+            AfterBuild = null; SceneBuilt = null;
             SceneName = ""; Time.frame = 0; Input.down.Clear(); Input.next.Clear(); Application.quit = false;
         }
 
