@@ -98,7 +98,7 @@ public class AbilityController : MonoBehaviour
 
         if (string.IsNullOrEmpty(abilityTrait))
         {
-            Trigger();
+            Clear();
         }
         else
         {

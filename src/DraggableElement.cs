@@ -76,6 +76,6 @@ public class DraggableElement : MonoBehaviour, IDragHandler, IPointerEnterHandle
     {
         // Moves the map so the target lands at the centre of the screen; integer division drops
         // half a pixel on odd screen sizes.
-        transform.position = -target.transform.position + new Vector3(Screen.width / 2, Screen.height / 2);
+        transform.position += -target.transform.position + new Vector3(Screen.width / 2, Screen.height / 2);
     }
 }

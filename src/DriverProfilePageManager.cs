@@ -51,7 +51,7 @@ public class DriverProfilePageManager : AbstractProfilePageManager
         UnequipAllSockets();
         // A sold driver is also cleared from any favourite slot, so the slot never keeps pointing
         // at a driver who is no longer owned.
-        playerProfile.cash += (uint)selectedData.GetCombinedTraits().Count * GameDataProvider.SELL_PRICE_PER_CHARACTER_LEVEL;
+        playerProfile.cash += (uint)characterInstance.level * GameDataProvider.SELL_PRICE_PER_CHARACTER_LEVEL;
         playerProfile.characters.Remove(characterInstance);
         for (int i = 0; i < playerProfile.eliteCharacters.Length; i++)
         {

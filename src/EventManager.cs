@@ -128,10 +128,10 @@ public class EventManager : MonoBehaviour
     {
         question.SetActive(false);
 
-        // Random.Range with ints excludes the upper bound, so yourRoll is 1 to 19 and enemyRoll is
-        // 1 to dc minus 1. A dc of 1 or less gives 1.
-        int yourRoll = UnityEngine.Random.Range(1, 20);
-        int enemyRoll = UnityEngine.Random.Range(1, choice.dc);
+        // Random.Range with ints excludes the upper bound, so yourRoll is 1 to 20 and enemyRoll is
+        // 1 to dc. A dc of 1 or less gives 1.
+        int yourRoll = UnityEngine.Random.Range(1, 21);
+        int enemyRoll = UnityEngine.Random.Range(1, choice.dc + 1);
 
         int totalRoll = yourRoll;
         List<int> diceRolls = new List<int>();
@@ -162,6 +162,10 @@ public class EventManager : MonoBehaviour
                     dice.Render(0);
                 }
             }
+        }
+        else
+        {
+            d6Dices.ForEach(dice => dice.Render(0));
         }
 
         //Check if roll > difficlty check
@@ -230,8 +234,8 @@ public class EventManager : MonoBehaviour
                     controller.time.SetActive(true);
                     controller.label.text = "Turns " + operations;
 
-                    // A negative value becomes a very large uint when cast.
-                    mapManager.ConsumeActions((uint)parsedValue);
+                    // A negative value consumes nothing.
+                    mapManager.ConsumeActions((uint)Mathf.Max(parsedValue, 0));
                     break;
                 case EventResultType.CASH:
                     controller.cash.SetActive(true);
@@ -358,6 +362,8 @@ public class EventManager : MonoBehaviour
                     controller.carRenderer.Render(randomCarReward);
                     controller.carRenderer.gameObject.SetActive(true);
                     controller.label.text = randomCarReward.getName();
+
+                    mapManager.playerProfile.vehicles.Add(randomCarReward);
                     break;
                 //item giveaway
                 case EventResultType.ITEM:

@@ -18,7 +18,7 @@ public class MainMenu : MonoBehaviour
         gameManager = FindObjectOfType<GameManager>();
         if (gameManager == null)
         {
-            gameManager = new GameManager();
+            gameManager = new GameObject("GameManager").AddComponent<GameManager>();
             gameManager.SelectProfile(0);
         }
 

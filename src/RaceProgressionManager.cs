@@ -23,8 +23,8 @@ public class RaceProgressionManager : MonoBehaviour
     {
         List<float> combinedList = new List<float>(npcProgress);
         combinedList.Add(playerProgress);
-        // Ascending sort puts the lowest progress first, so a higher IndexOf means further ahead;
-        // ties resolve to the first equal entry.
+        // The values are the share of the track still to drive, so the ascending sort puts the
+        // leader first and IndexOf + 1 is the place; ties resolve to the first equal entry.
         combinedList.Sort();
 
         playerPosition.text = (combinedList.IndexOf(playerProgress)+1).ToString();

@@ -110,7 +110,8 @@ public class ShopManagerPage: MonoBehaviour
         hireDriver.onClick.AddListener(() =>
         {
             // A driver's price is its level, taken from cash before the hire; the second argument
-            // is passed as zero.
+            // is passed as zero. Without enough cash nothing happens.
+            if (playerProfile.cash < selectedCharacter.level) return;
             playerProfile.AddCurrency(-selectedCharacter.level, 0);
 
             // The driver is added to the roster before it leaves the shop list, so
@@ -136,6 +137,7 @@ public class ShopManagerPage: MonoBehaviour
             {
                 totalValue += allTraits.GetValue(traitUid);
             }
+            if (playerProfile.cash < totalValue) return;
             
             playerProfile.AddCurrency(-totalValue, 0);
 

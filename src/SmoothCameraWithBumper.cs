@@ -17,9 +17,9 @@ public class SmoothCameraWithBumper : MonoBehaviour
 		set
 		{
 			_target = value;
-			// Setting a target snaps the camera onto it so the first frames do not sweep across
-			// the map; a null value throws here.
-			transform.position = value.position;
+			// Setting a target snaps the camera onto it, at the fixed z, so the first frames do not
+			// sweep across the map; a null value throws here.
+			transform.position = new Vector3(value.position.x, value.position.y, zDistance);
 		}
 	}
 

@@ -180,7 +180,7 @@ public class MapPagesTests
     }
 
     [Fact]
-    public void SellingADriverPaysItsTraitsAndClearsItsFavouriteSlot()
+    public void SellingADriverPaysItsLevelAndClearsItsFavouriteSlot()
     {
         OpenDriverProfile();
         var profile = Profile;
@@ -189,9 +189,8 @@ public class MapPagesTests
         uint cash = profile.cash;
         int count = profile.characters.Count;
         Play.Run("click " + P + "DriverProfile/Sell");
-        // The swag goes back to the inventory first, so the traits counted are the driver's own.
         Assert.Null(driver.GetItemFromSlot(EquipmentSlot.HAT) ?? driver.GetItemFromSlot(EquipmentSlot.TORSO));
-        Assert.Equal(cash + (uint)driver.GetCombinedTraits().Count * 5, profile.cash);
+        Assert.Equal(cash + (uint)driver.level * 5, profile.cash);
         Assert.Equal(count - 1, profile.characters.Count);
         Assert.DoesNotContain(driver, profile.characters.GetValues());
         Assert.Null(profile.eliteCharacters[1]);
@@ -246,6 +245,10 @@ public class MapPagesTests
         Assert.Equal(GameDataProvider.GetMaxSpeedFromLevel(traits.GetValue(Key(CoreTrait.CORE_MAX_SPEED))) + " mph", Play.Text(shop + "driverMaxSpeed"));
         Assert.Equal(GameDataProvider.GetCooldownReduction(traits.GetValue(Key(CoreTrait.CORE_COOLDOWN_REFRESH))) + "%", Play.Text(shop + "driverCooldown"));
         Assert.Equal("(" + driver.level + " CASH)", Play.Text(shop + "driverCost"));
+        profile.cash = (uint)driver.level - 1;
+        Play.Run("click " + shop + "Hire");
+        Assert.Equal((uint)driver.level - 1, profile.cash);
+        Assert.Contains(driver, profile.shopCharacters);
         profile.cash = 50;
         Play.Run("click " + shop + "Hire");
         Assert.Equal(50u - (uint)driver.level, profile.cash);
@@ -256,6 +259,10 @@ public class MapPagesTests
         VehicleInstance car = profile.shopVehicles[2];
         int price = car.GetCombinedTraits().GetValues().Sum();
         Assert.Equal("(" + price + " CASH)", Play.Text(shop + "carCost"));
+        profile.cash = (uint)price - 1;
+        Play.Run("click " + shop + "Buy");
+        Assert.Equal((uint)price - 1, profile.cash);
+        Assert.DoesNotContain(car, profile.vehicles.GetValues());
         profile.cash = 100;
         Play.Run("click " + shop + "Buy");
         Assert.Equal(100u - (uint)price, profile.cash);

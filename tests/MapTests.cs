@@ -207,8 +207,8 @@ public class MapTests
 
         Assert.False(Active(C + "Event/Question"));
         Assert.True(Active(C + "Event/Answer"));
-        Assert.InRange(int.Parse(Play.Text(C + "Event/Answer/YourRoll")), 1, 19);
-        Assert.InRange(int.Parse(Play.Text(C + "Event/Answer/EnemyRoll")), 1, System.Math.Max(1, choice.dc - 1));
+        Assert.InRange(int.Parse(Play.Text(C + "Event/Answer/YourRoll")), 1, 20);
+        Assert.InRange(int.Parse(Play.Text(C + "Event/Answer/EnemyRoll")), 1, System.Math.Max(1, choice.dc));
         EventResult result = choice.resultsWin.Concat(choice.resultsLose)
             .First(r => r.description.Replace("<br>", "\n") == Play.Text(C + "Event/Answer/Text"));
         Assert.Equal(result.rewardsAndPenalties.Count(r => r.type != EventResultType.LOYALTY), Children(C + "Event/Answer/Rows").Count);
@@ -262,16 +262,20 @@ public class MapTests
         Play.ToMap();
         foreach (CharacterInstance c in Profile.characters.GetValues()) c.ApplyDamage(2);
         int cars = Profile.vehicles.Count;
+        uint spent = Spent;
 
         var rows = OpenAndChoose(TestEvent((EventResultType.CAR_HP, "min"), (EventResultType.DRIVER_HP, "max"),
-            (EventResultType.REPAIRKIT, "-99"), (EventResultType.CAR_OWNED, "1"), (EventResultType.DRIVER_XP, "-999")));
+            (EventResultType.REPAIRKIT, "-99"), (EventResultType.CAR_OWNED, "1"), (EventResultType.DRIVER_XP, "-999"),
+            (EventResultType.TIME, "-3"), (EventResultType.CAR, "1")));
 
-        Assert.Equal(new[] { "TAKEN OUT", "MAX HP", "Repairkits -99", "Car +1", "XP -999" }, rows.Select(r => r.label.text));
+        Assert.Equal(new[] { "TAKEN OUT", "MAX HP", "Repairkits -99", "Car +1", "XP -999", "Turns -3" }, rows.Take(6).Select(r => r.label.text));
+        Assert.Equal(spent, Spent);
+        Assert.Contains(rows[6].carRenderer.driverOrCarInstance, Profile.vehicles.GetValues());
         Assert.Equal(0u, rows[0].carRenderer.driverOrCarInstance.RemainingHealth);
         var healed = rows[1].driverRenderer.driverOrCarInstance;
         Assert.Equal(healed.MaxHealth, healed.RemainingHealth);
         Assert.Equal(0u, Profile.ownedRepairKits);
-        Assert.Equal(cars + 1, Profile.vehicles.Count);
+        Assert.Equal(cars + 2, Profile.vehicles.Count);
         Assert.Equal(0u, ((CharacterInstance)rows[4].driverRenderer.driverOrCarInstance).Experience);
     }
 
@@ -444,6 +448,8 @@ public class MapTests
         Assert.Equal(Vector3.zero, view.position);
         Play.Run("drag " + C + "MapView -9000 -9000");
         Assert.Equal(new Vector3(Screen.width - 3000, Screen.height - 2000), view.position);
+        view.GetComponent<DraggableElement>().CenterToMapElement(Play.Find(C + "MapView/Centre"));
+        Assert.Equal(new Vector3(Screen.width / 2 - 1500, Screen.height / 2 - 1000), view.position);
 
         CursorManager cursor = view.GetComponent<CursorManager>();
         Play.Run("hover " + C + "MapView");
