@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Rules the jobs rest on: the table format, the serializable collections, trait and currency sums,
+// Rules the scenes rest on: the table format, the serializable collections, trait and currency sums,
 // and the mended calendar and damage rules.
 public class GameRulesTests
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The folder's pages: drivers manager, driver and car profiles, shop, race manager (issue "Map", jobs 8-12).</summary>
+/// <summary>The folder's pages: drivers manager, driver and car profiles, shop, race manager.</summary>
 [Collection("Engine")]
 public class MapPagesTests
 {

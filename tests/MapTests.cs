@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The Map scene's jobs (issue "Map" 1-7, 13, 14) run through the scene as the player runs them,
-// and the rules under them: marker placement, day and week turns, event effect rows.
+// The Map scene's screens run through the scene as the player runs them, and the rules under
+// them: marker placement, day and week turns, event effect rows.
 [Collection("Engine")]
 public class MapTests
 {

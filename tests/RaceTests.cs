@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The Race scene: each job through the scene as the Race Manager page starts it, then the rules under them.</summary>
+/// <summary>The Race scene: each part of a race through the scene as the Race Manager page starts it, then the rules under them.</summary>
 [Collection("Engine")]
 public class RaceTests
 {
@@ -84,7 +84,7 @@ public class RaceTests
     }
 
     [Fact]
-    public void Job1_Loading_TakesTheChosenRaceAndCrewAndBuildsLanesTrackAndBar()
+    public void Loading_TakesTheChosenRaceAndCrewAndBuildsLanesTrackAndBar()
     {
         var race = StartRace(length: 40, viaPage: true);
         var profile = Game.GetCurrentProfile();
@@ -128,7 +128,7 @@ public class RaceTests
     }
 
     [Fact]
-    public void Job2_Driving_CarsAccelerateAndTheReadoutsFollow()
+    public void Driving_CarsAccelerateAndTheReadoutsFollow()
     {
         StartRace();
         Assert.False(Shown("Canvas/Traffic light"));
@@ -147,7 +147,7 @@ public class RaceTests
     }
 
     [Fact]
-    public void Job3_Lanes_OneStepWithinTheLanesAndNotOntoAnOverlappedRival()
+    public void Lanes_OneStepWithinTheLanesAndNotOntoAnOverlappedRival()
     {
         StartRace();
         Key("S");
@@ -171,7 +171,7 @@ public class RaceTests
     }
 
     [Fact]
-    public void Job4_Abilities_NitroShieldFixSpringsThenCoolDown()
+    public void Abilities_NitroShieldFixSpringsThenCoolDown()
     {
         StartRace(length: 60);
         var nitro = Abilities[1];
@@ -212,7 +212,7 @@ public class RaceTests
     }
 
     [Fact]
-    public void Job5_Boxes_BreakSlowAndLoadTheSpecialSlotThatRefreshesOnce()
+    public void Boxes_BreakSlowAndLoadTheSpecialSlotThatRefreshesOnce()
     {
         StartRace();
         Wait(2);
@@ -250,7 +250,7 @@ public class RaceTests
     }
 
     [Fact]
-    public void Job6_Remarks_ACrewRemarkFromTheTableShowsForFourSeconds()
+    public void Remarks_ACrewRemarkFromTheTableShowsForFourSeconds()
     {
         var race = StartRace();
         var table = Assets.Load().GameData.ALL_CHARACTER_BARKS.ToList();
@@ -270,7 +270,7 @@ public class RaceTests
     }
 
     [Fact]
-    public void Job7_Finish_PlayerFirstWinsRaceAndCollectedRewards()
+    public void Finish_PlayerFirstWinsRaceAndCollectedRewards()
     {
         var race = StartRace();
         var rewards = race.raceModel.rewards;
@@ -335,7 +335,7 @@ public class RaceTests
     }
 
     [Fact]
-    public void Job8_BackToMap_ShowsTheCreditedCash()
+    public void BackToMap_ShowsTheCreditedCash()
     {
         StartRace();
         Car.transform.localPosition = new Vector3(FinishX, Car.transform.localPosition.y);
