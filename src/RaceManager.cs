@@ -14,7 +14,7 @@ using UnityExtensionMethods;
 /// https://gamedev.stackexchange.com/questions/42100/spawner-between-two-points <br/>
 /// https://stackoverflow.com/a/837399/5165421 <br/>
 /// 
-/// 3D to 2P translation: <br/>
+/// 3D to 2D translation: <br/>
 /// https://answers.unity.com/questions/1536932/how-can-i-translate-a-3d-line-to-a-2d-one.html?childToView=1536967#answer-1536967
 /// </para>
 /// </summary>
@@ -175,7 +175,7 @@ public class RaceManager : MonoBehaviour
         allDriverAndCarInstances.Add(characterAndCarInstance);
         allDriverAndCarInstances.AddRange(npcDriverAndCars);
 
-        Initiatize();
+        Initialize();
     }
 
     private IEnumerator DisplayDriverBark()
@@ -188,7 +188,7 @@ public class RaceManager : MonoBehaviour
     /// <summary>
     /// "Start" Game
     /// </summary>
-    private void Initiatize()
+    private void Initialize()
     {
         // Order matters: the lanes need their layouts, obstacles and props need the lane segments,
         // and the parallax width needs distanceOfTrack from buildTrackLayers.
@@ -228,7 +228,7 @@ public class RaceManager : MonoBehaviour
     {
         for (int i = 0; i < tracks.Count; i++)
         {
-            GameObject t = tracks[i];
+            GameObject lane = tracks[i];
             bool lastTrack = (i == tracks.Count - 1);
             for (int j = 0; j < trackLayouts[i].Count; j++)
             {
@@ -244,7 +244,7 @@ public class RaceManager : MonoBehaviour
                             // Sorting order drops by 1100 plus the segment index, so props further
                             // along draw behind those nearer the start.
                             startLine.GetComponent<Renderer>().sortingOrder -= j + 1100;
-                            startLine.transform.parent = t.transform;
+                            startLine.transform.parent = lane.transform;
                             startLine.transform.localPosition = segments[i][j].transform.localPosition + new Vector3(0, 1);
                             break;
 
@@ -252,16 +252,16 @@ public class RaceManager : MonoBehaviour
                             var finishLine = Instantiate(trackTemplate.spawnableFinishPrefab);
                             finishLine.name = "Prop - Finish line crowd";
                             finishLine.GetComponent<Renderer>().sortingOrder -= j + 1100;
-                            finishLine.transform.parent = t.transform;
+                            finishLine.transform.parent = lane.transform;
                             finishLine.transform.localPosition = segments[i][j].transform.localPosition + new Vector3(4, 2);
                             break;
                     }
                 }
 
-                // Props are only placed after the first 10 segments and before trackLength - 10;
-                // this index counts the start margin too, so the last props stop about 17 segments
-                // before the finish line.
-                if (j > COLLISION_LAYER_INDEX_START && j < raceModel.trackLength - 10)
+                // Props are only placed after the first 11 segments and before trackLength - 10;
+                // this index counts the 8 segments before the middle part too, so the last props
+                // stop 19 segments before the finish line.
+                if (j > 10 && j < raceModel.trackLength - 10)
                     if (UnityEngine.Random.value <= (lastTrack ? trackTemplate.chanceToSpawnLastLayer : trackTemplate.chanceToSpawnFrontLayer))
                     {
                         var segmentCurve = trackTemplate.GetCurveFromTrackType(tType);
@@ -286,14 +286,14 @@ public class RaceManager : MonoBehaviour
                         float xOfCurve = UnityEngine.Random.value;
                         float yOfCurve = segmentCurve.curve.Evaluate(xOfCurve);
 
-                        spawn.transform.parent = t.transform;
+                        spawn.transform.parent = lane.transform;
                         spawn.transform.localPosition = segments[i][j].transform.localPosition;
                         spawn.transform.localPosition += (Vector3)GetPointRelativeToCurve(xOfCurve, yOfCurve);
                     }
             }
 
             //Fixing layer orders
-            SetSpriteRendererLayerOnAll(t, i);
+            SetSpriteRendererLayerOnAll(lane, i);
         }
     }
 
@@ -326,21 +326,21 @@ public class RaceManager : MonoBehaviour
             layer.SetWidthInUnits(distanceOfTrack / layer.transform.localScale.x);
         }
 
-        var gopPos = backgroundLayerContainer.transform.position.Clone();
-        gopPos.y = bottomMostPoint;
-        backgroundLayerContainer.transform.position = gopPos;
+        var containerPosition = backgroundLayerContainer.transform.position.Clone();
+        containerPosition.y = bottomMostPoint;
+        backgroundLayerContainer.transform.position = containerPosition;
     }
 
     private void InitiateTheUI()
     {
         raceProgressionManager.Initialize(npcDriverAndCars.Count);
 
-        TraitSet camTraits = characterAndCarInstance.driverInstance.GetCombinedTraits();
+        TraitSet driverTraits = characterAndCarInstance.driverInstance.GetCombinedTraits();
         TraitSet shotgunTraits = characterAndCarInstance.shotgunInstance == null ? new TraitSet() : characterAndCarInstance.shotgunInstance.GetCombinedTraits();
         TraitSet supportTraits = characterAndCarInstance.supportInstance == null ? new TraitSet() : characterAndCarInstance.supportInstance.GetCombinedTraits();
 
-        camTraits = gameDataProvider.FilterTraitsBy(camTraits, true);
-        camTraits = gameDataProvider.FilterTraitsBy(camTraits, VehicleSlot.WHEELS);
+        driverTraits = gameDataProvider.FilterTraitsBy(driverTraits, true);
+        driverTraits = gameDataProvider.FilterTraitsBy(driverTraits, VehicleSlot.WHEELS);
 
         shotgunTraits = gameDataProvider.FilterTraitsBy(shotgunTraits, true);
         shotgunTraits = gameDataProvider.FilterTraitsBy(shotgunTraits, VehicleSlot.SHOTGUN);
@@ -348,7 +348,7 @@ public class RaceManager : MonoBehaviour
         supportTraits = gameDataProvider.FilterTraitsBy(supportTraits, true);
         supportTraits = gameDataProvider.FilterTraitsBy(supportTraits, VehicleSlot.SUPPORT);
 
-        var chanceTraits = camTraits + shotgunTraits + supportTraits;
+        var chanceTraits = driverTraits + shotgunTraits + supportTraits;
 
         TraitSet frameTraits = characterAndCarInstance.vehicleInstance.GetCombinedTraits();
         frameTraits = gameDataProvider.FilterTraitsBy(frameTraits, true);
@@ -470,16 +470,16 @@ public class RaceManager : MonoBehaviour
                         obstacleObj.transform.localPosition = whereOnCurve;
                         // Each box prefab must have a LightBeaconController on itself or a child,
                         // or the next line throws.
-                        var obstacleComponent = obstacleObj.GetComponentInChildren<LightBeaconController>(true);
+                        var beacon = obstacleObj.GetComponentInChildren<LightBeaconController>(true);
 
                         //assigning light beacons to the row
-                        obstacleComponent.laneIndex = j;
+                        beacon.laneIndex = j;
 
                     }
                 }
             }
         }
-        //Fixing layer orders, layers that were built BEFORE the obstacles shall be the last to apppear
+        //Fixing layer orders, layers that were built BEFORE the obstacles shall be the last to appear
         for (int i = 0; i < tracks.Count; i++)
         {
             SetSpriteRendererLayerOnAll(tracks[i], i);
@@ -552,7 +552,7 @@ public class RaceManager : MonoBehaviour
             var textures = trackTemplate.GetTexturesFromTrackType(tType);
             textures.Shuffle();
 
-            int layer = -1;
+            int textureIndex = -1;
 
             var trackCurve = trackTemplate.GetCurveFromTrackType(tType);
 
@@ -581,7 +581,7 @@ public class RaceManager : MonoBehaviour
             //We need to order the points by x to create valid collider shape
             points.Sort((a, b) => { return a.x < b.x ? -1 : 1; });
 
-            //Add all the points from the previousiy spawned lanes
+            //Add all the points from the previously spawned lanes
             colliderPoints.AddRange(points.AddToAll(startingPoint - points.First()).ToArray().ToVector2());
 
             //We need to calculate the length of this piece, so we can fit the texture and not seem stretched
@@ -600,23 +600,23 @@ public class RaceManager : MonoBehaviour
                 finishPosition = startingPoint.Clone();
             }
 
-            //Spwan some 3D for all layers
+            //Spawn some 3D for all layers
             LineRenderer trackPiece = null;
             for (int l = 0; l < tracks.Count; l++)
             {
-                GameObject t = tracks[l];
+                GameObject lane = tracks[l];
 
-                trackPiece = Instantiate(trackSegmentRenderer, t.transform);
+                trackPiece = Instantiate(trackSegmentRenderer, lane.transform);
                 // Shifting by the first point makes every segment begin exactly at startingPoint,
                 // even when its curve does not start at y = 0.
                 trackPiece.transform.localPosition = startingPoint - points.First();
 
                 // Starts at -1 so the first lane takes texture 0, and it wraps with Repeat, so 5
                 // lanes with 3 textures use 0,1,2,0,1.
-                layer = (int)Mathf.Repeat(layer + 1, textures.Count);
+                textureIndex = (int)Mathf.Repeat(textureIndex + 1, textures.Count);
                 trackPiece.positionCount = points.Count;
                 trackPiece.SetPositions(points.ToArray());
-                trackPiece.material.mainTexture = textures[layer].texture;
+                trackPiece.material.mainTexture = textures[textureIndex].texture;
 
                 // The tiling grows with arc length so a longer piece repeats the texture instead
                 // of stretching it; a piece 9.06 long tiles twice. The -1 on y flips the texture
@@ -660,25 +660,25 @@ public class RaceManager : MonoBehaviour
         //Place 2D colliders
         for (int l = 0; l < tracks.Count; l++)
         {
-            GameObject t = tracks[l];
+            GameObject lane = tracks[l];
 
-            var uniqCollider = t.AddComponent<EdgeCollider2D>();
-            uniqCollider.points = colliderPoints.ToArray();
+            var edgeCollider = lane.AddComponent<EdgeCollider2D>();
+            edgeCollider.points = colliderPoints.ToArray();
 
             // Lane index and driver index match: lane 0 holds the player, because the player is
             // added to allDriverAndCarInstances first in Awake.
-            var driverAndCarInstances = allDriverAndCarInstances[l];
-            bool IsPlayer = driverAndCarInstances == characterAndCarInstance;
+            var driverAndCarInstance = allDriverAndCarInstances[l];
+            bool IsPlayer = driverAndCarInstance == characterAndCarInstance;
 
             // Rivals get a multiplier between 1.05 and 1.1; the player always gets 1.
             var randomAcceleration = 1 + UnityEngine.Random.Range(0.05f, 0.1f);
 
-            var vehicle = Instantiate(prefabHoboCar, t.transform);
-            vehicle.Initialize(this, driverAndCarInstances, IsPlayer, IsPlayer ? 1 : randomAcceleration);
+            var vehicle = Instantiate(prefabHoboCar, lane.transform);
+            vehicle.Initialize(this, driverAndCarInstance, IsPlayer, IsPlayer ? 1 : randomAcceleration);
             vehicle.transform.localPosition = startPosition + new Vector3(1, 1);
             vehicle.laneIndex = l;
 
-            if (driverAndCarInstances == characterAndCarInstance)
+            if (driverAndCarInstance == characterAndCarInstance)
             {
                 this.playerVehicle = vehicle;
                 playerVehicle.gameObject.AddComponent<AudioListener>();
@@ -697,7 +697,7 @@ public class RaceManager : MonoBehaviour
             SetSpriteRendererLayerOnAll(vehicle.gameObject, l);
             // Every lane's objects go on physics layer 10 + lane index, so collisions can be kept
             // apart per lane; the layer count must cover 10 + nrOfDrivers - 1.
-            SetLayerOnAll(t, l);
+            SetLayerOnAll(lane, l);
         }
     }
 
@@ -763,8 +763,8 @@ public class RaceManager : MonoBehaviour
 
             // A consumable beacon is removed once the player's collider front has reached or
             // passed it; other beacons are only shown when they are on the player's lane.
-            var isBeaconBehindVehicle = beacon.transform.position.x > colliderMaxBounds.x;
-            if (beacon.isConsumable && !isBeaconBehindVehicle)
+            var isBeaconAheadOfVehicle = beacon.transform.position.x > colliderMaxBounds.x;
+            if (beacon.isConsumable && !isBeaconAheadOfVehicle)
             {
                 Destroy(beacon.gameObject);
                 continue;
@@ -818,18 +818,18 @@ public class RaceManager : MonoBehaviour
         if (barkContainer.activeSelf)
             return;
 
-        var myChar = this.characterAndCarInstance.driverInstance;
+        var speaker = this.characterAndCarInstance.driverInstance;
 
         // Driver, shotgun and support each get one third of the chance to speak.
         switch (UnityEngine.Random.Range(0, 3))
         {
-            case 1: myChar = characterAndCarInstance.shotgunInstance; break;
-            case 2: myChar = characterAndCarInstance.supportInstance; break;
+            case 1: speaker = characterAndCarInstance.shotgunInstance; break;
+            case 2: speaker = characterAndCarInstance.supportInstance; break;
         }
 
-        avatar.Render(myChar);
+        avatar.Render(speaker);
 
-        var barkEntry = driverBarkManager.GetEntry(type, myChar.unitType);
+        var barkEntry = driverBarkManager.GetEntry(type, speaker.unitType);
 
         if (barkEntry != null)
         {
@@ -965,7 +965,7 @@ public class RaceManager : MonoBehaviour
         miniAvatar1.healthtext.text = this.characterAndCarInstance.shotgunInstance.RemainingHealth.ToString();
         miniAvatar2.healthtext.text = this.characterAndCarInstance.supportInstance.RemainingHealth.ToString();
 
-        raceProgressionManager.UpdatedDrivers(GetProgress(playerVehicle), progressList);
+        raceProgressionManager.UpdateDrivers(GetProgress(playerVehicle), progressList);
         // Scales the raw speed into the displayed number; 10 units gives a readout of 115.
         speedValueText.text = ((int)(playerVehicle.currentSpeed * 11.5f)).ToString();
 
@@ -987,10 +987,10 @@ public class RaceManager : MonoBehaviour
         bool NPCWin = false;
         for (int i = 0; i < allVehicles.Count; i++)
         {
-            VehicleController _veh = allVehicles[i];
-            if (_veh.transform.localPosition.x >= finishPosition.x)
+            VehicleController vehicle = allVehicles[i];
+            if (vehicle.transform.localPosition.x >= finishPosition.x)
             {
-                if (_veh.isPlayer)
+                if (vehicle.isPlayer)
                 {
                     PlayerWin = true;
                 }
@@ -1017,9 +1017,9 @@ public class RaceManager : MonoBehaviour
 
     }
 
-    public void Collect(CurrencyPackage stuff)
+    public void Collect(CurrencyPackage rewards)
     {
-        this.raceModel.collectedRewards += stuff;
+        this.raceModel.collectedRewards += rewards;
     }
 
     public void BackToMap()
@@ -1101,10 +1101,10 @@ public class RaceManager : MonoBehaviour
 
         // The wreck goes on the victim's lane, with its position and rotation, before the vehicle
         // is destroyed.
-        var hcw = Instantiate(hoboCarWreckagePrefab, victim.transform.parent);
-        hcw.transform.position = victim.transform.position;
-        hcw.transform.rotation = victim.transform.rotation;
-        SetSpriteRendererLayerOnAll(hcw, victim.laneIndex);
+        var wreckage = Instantiate(hoboCarWreckagePrefab, victim.transform.parent);
+        wreckage.transform.position = victim.transform.position;
+        wreckage.transform.rotation = victim.transform.rotation;
+        SetSpriteRendererLayerOnAll(wreckage, victim.laneIndex);
         Destroy(victim.gameObject);
     }
 

@@ -19,7 +19,7 @@ public class RaceProgressionManager : MonoBehaviour
         }
     }
 
-    public void UpdatedDrivers(float playerProgress, List<float> npcProgress)
+    public void UpdateDrivers(float playerProgress, List<float> npcProgress)
     {
         List<float> combinedList = new List<float>(npcProgress);
         combinedList.Add(playerProgress);
