@@ -79,7 +79,7 @@ public class GameDataProvider : ScriptableObject
     private EventRewardOrPenalty GetResultFromLine(Dictionary<string, string> pair, string typeAsString, string valueAsString)
     {
         string stringType = UnityExtension.ExtractString(pair, typeAsString);
-        string stringValue = UnityExtension.ExtractString(pair, valueAsString); ;
+        string stringValue = UnityExtension.ExtractString(pair, valueAsString);
         if (string.IsNullOrEmpty(stringType))
         {
             return null;
@@ -91,11 +91,11 @@ public class GameDataProvider : ScriptableObject
             throw new Exception("Invalid event type: [" + stringType + "]");
         }
 
-        EventRewardOrPenalty rew = new EventRewardOrPenalty();
-        rew.type = type;
-        rew.value = stringValue;
+        EventRewardOrPenalty rewardOrPenalty = new EventRewardOrPenalty();
+        rewardOrPenalty.type = type;
+        rewardOrPenalty.value = stringValue;
 
-        return rew;
+        return rewardOrPenalty;
     }
 
     /// <summary>
@@ -109,7 +109,6 @@ public class GameDataProvider : ScriptableObject
 
         HashSet<Dictionary<string, string>> rows = rawData.getAllRows();
         Debug.Log("Start parsing events. " + rows.Count);
-        List<string> eventUids = new List<string>();
 
         // The tick counter bounds the number of passes. A row whose event uid or choice id never
         // matches stays in the set and is retried on each pass.
@@ -193,7 +192,7 @@ public class GameDataProvider : ScriptableObject
 
                     var newChoice = new EventChoice();
                     newChoice.text = title;
-                    newChoice.id = UnityExtension.ExtractInt(pair, "id");
+                    newChoice.id = id;
                     if (element == "elite")
                     {
                         newChoice.isEliteChoice = true;
@@ -214,7 +213,7 @@ public class GameDataProvider : ScriptableObject
                     {
                         // An answer is attached to the choice with the same id within its event,
                         // so choice ids must be unique within one event.
-                        answerChoice = eventEntry.choices.GetValues().Find(oFind => oFind.id == id);
+                        answerChoice = eventEntry.choices.GetValues().Find(choice => choice.id == id);
                         if (answerChoice != null)
                         {
                             EventResult answerResult = new EventResult();
@@ -321,12 +320,12 @@ public class GameDataProvider : ScriptableObject
             else
             {
                 var split = text.Split(",");
-                List<UnitType> _myTypes = new List<UnitType>();
+                List<UnitType> unitTypes = new List<UnitType>();
                 foreach (var splitType in split)
                 {
-                    _myTypes.Add(GenericHelper.MatchDescription<UnitType>(splitType));
+                    unitTypes.Add(GenericHelper.MatchDescription<UnitType>(splitType));
                 }
-                entry.unitTypes = _myTypes.ToArray();
+                entry.unitTypes = unitTypes.ToArray();
             }
 
             // Spawn tokens are combined, so "char,car" sets both flags. Unknown tokens are
@@ -429,33 +428,33 @@ public class GameDataProvider : ScriptableObject
             string firstName = UnityExtension.ExtractString(pair, "first_name");
             string lastName = UnityExtension.ExtractString(pair, "last_name");
             string nickName = UnityExtension.ExtractString(pair, "nick_name");
-            NameEntry obj;
+            NameEntry nameEntry;
             if (!string.IsNullOrEmpty(firstName))
             {
-                obj = new NameEntry();
-                obj.genders = _genders;
-                obj.types = _types.ToList();
-                obj.name = firstName;
-                ALL_NAMES_FIRST.Add(obj);
+                nameEntry = new NameEntry();
+                nameEntry.genders = _genders;
+                nameEntry.types = _types.ToList();
+                nameEntry.name = firstName;
+                ALL_NAMES_FIRST.Add(nameEntry);
             }
 
             if (!string.IsNullOrEmpty(lastName))
             {
-                obj = new NameEntry();
+                nameEntry = new NameEntry();
                 // Last names and nicknames ignore the gender column and apply to every gender.
-                obj.genders = GenericHelper.GetAllEnumValues<Gender>().ToList();
-                obj.types = _types.ToList();
-                obj.name = lastName;
-                ALL_NAMES_LAST.Add(obj);
+                nameEntry.genders = GenericHelper.GetAllEnumValues<Gender>().ToList();
+                nameEntry.types = _types.ToList();
+                nameEntry.name = lastName;
+                ALL_NAMES_LAST.Add(nameEntry);
             }
 
             if (!string.IsNullOrEmpty(nickName))
             {
-                obj = new NameEntry();
-                obj.genders = GenericHelper.GetAllEnumValues<Gender>().ToList();
-                obj.types = _types.ToList();
-                obj.name = nickName;
-                ALL_NAMES_NICK.Add(obj);
+                nameEntry = new NameEntry();
+                nameEntry.genders = GenericHelper.GetAllEnumValues<Gender>().ToList();
+                nameEntry.types = _types.ToList();
+                nameEntry.name = nickName;
+                ALL_NAMES_NICK.Add(nameEntry);
             }
 
         }
@@ -513,14 +512,13 @@ public class GameDataProvider : ScriptableObject
 
     public EventEntry GetEventEntryBy(string uid)
     {
-        return ALL_EVENT_ENTRIES.Find(oFind => oFind.uid == uid);
+        return ALL_EVENT_ENTRIES.Find(entry => entry.uid == uid);
     }
 
     public EventInstance GetRandomEvent()
     {
         var entry = ALL_EVENT_ENTRIES.RandomItem();
-        var eventInstance = new EventInstance(entry, GenericHelper.GetRandomEnum<MapMarkerDifficulty>());
-        return eventInstance;
+        return new EventInstance(entry, GenericHelper.GetRandomEnum<MapMarkerDifficulty>());
     }
 
     public EventResult GetRandomFishingEvent()
@@ -541,9 +539,9 @@ public class GameDataProvider : ScriptableObject
     /// </summary>
     public string GenerateRandomName(UnitType unitType, Gender gender)
     {
-        NameEntry[] names1 = ALL_NAMES_FIRST.Where(oFind => oFind.genders.Contains(gender) && oFind.types.Contains(unitType)).ToArray();
-        NameEntry[] names2 = ALL_NAMES_LAST.Where(oFind => oFind.genders.Contains(gender) && oFind.types.Contains(unitType)).ToArray();
-        return names1.RandomItem().name + " " + names2.RandomItem().name;
+        NameEntry[] firstNames = ALL_NAMES_FIRST.Where(name => name.genders.Contains(gender) && name.types.Contains(unitType)).ToArray();
+        NameEntry[] lastNames = ALL_NAMES_LAST.Where(name => name.genders.Contains(gender) && name.types.Contains(unitType)).ToArray();
+        return firstNames.RandomItem().name + " " + lastNames.RandomItem().name;
     }
 
     /// <summary>
@@ -645,7 +643,7 @@ public class GameDataProvider : ScriptableObject
 
     public TraitEntry GetTraitFrom(string uid)
     {
-        return ALL_TRAITS_ENTRIES.Find(oFind => oFind.uid == uid);
+        return ALL_TRAITS_ENTRIES.Find(trait => trait.uid == uid);
     }
 
     /// <summary>
@@ -669,7 +667,6 @@ public class GameDataProvider : ScriptableObject
         TraitSet ts = new TraitSet();
         foreach (var sourceUid in source.GetKeys())
         {
-            var sourceTrait = GetTraitFrom(sourceUid);
             if (TraitSet.GetCategory(sourceUid) != slot) continue;
             ts.SetValue(sourceUid, source.GetValue(sourceUid));
         }
@@ -757,7 +754,8 @@ public class GameDataProvider : ScriptableObject
 	{
 		RaceInstance race = new RaceInstance(RaceType.REACH_FINISH_LINE_FIRST);
 		MapMarkerDifficulty difficulty = GenericHelper.GetRandomEnum<MapMarkerDifficulty>();
-		// Unity's int Range excludes the max, so the base length is MIN_LENGTH to MAX_LENGTH - 1.
+		// uint bounds take the float Range, so after truncation the base length is MIN_LENGTH to
+		// MAX_LENGTH - 1, and MAX_LENGTH only when the roll is exactly 1.
 		// MEDIUM adds 5 and HARD adds 10.
 		uint length = (uint)UnityEngine.Random.Range(RaceInstance.MIN_LENGTH, RaceInstance.MAX_LENGTH);
 		int cashReward = 0;
@@ -1008,15 +1006,15 @@ public class GameDataProvider : ScriptableObject
         charInstance.setBirthName(pickedName);
 
 
-        NameEntry[] tempNames = null;
+        NameEntry[] nicknames = null;
 
         // 50% chance of having a nickname
         if (UnityEngine.Random.value < 0.5f)
         {
-            tempNames = ALL_NAMES_NICK.Where(oFind => oFind.genders.Contains(charInstance.gender) && oFind.types.Contains(charInstance.unitType)).ToArray();
-            if (tempNames.Length > 0)
+            nicknames = ALL_NAMES_NICK.Where(name => name.genders.Contains(charInstance.gender) && name.types.Contains(charInstance.unitType)).ToArray();
+            if (nicknames.Length > 0)
             {
-                charInstance.nickname = tempNames.RandomItem().name;
+                charInstance.nickname = nicknames.RandomItem().name;
             }
         }
 
@@ -1029,20 +1027,17 @@ public class GameDataProvider : ScriptableObject
 
     public ItemInstance GetRandomItemInstancePart()
     {
-        var itemCore = GetRandomPartItemCore();
-        return GetRandomItemInstance(itemCore);
+        return GetRandomItemInstance(GetRandomPartItemCore());
     }
 
     public ItemInstance GetRandomItemInstanceSwag()
     {
-        var itemCore = GetRandomSwagItemCore();
-        return GetRandomItemInstance(itemCore);
+        return GetRandomItemInstance(GetRandomSwagItemCore());
     }
 
     public ItemInstance GetRandomItemInstanceForType(ItemType type)
     {
-        var itemCore = GetRandomItemCore(type);
-        return GetRandomItemInstance(itemCore);
+        return GetRandomItemInstance(GetRandomItemCore(type));
     }
 
     /// <summary>
