@@ -81,10 +81,10 @@ public class EventManager : MonoBehaviour
 
         // The elite choice is removed before shuffling so it cannot take one of the normal slots.
         List<EventChoice> normalChoices = eventToRender.choices.GetValues();
-        EventChoice eliteChoice = normalChoices.Find(oFind => oFind.isEliteChoice == true);
+        EventChoice eliteChoice = normalChoices.Find(choice => choice.isEliteChoice);
         if (eliteChoice != null) normalChoices.Remove(eliteChoice);
 
-        //Take out elite choice, get maximum 2 other choices, and add the elite one ifwe have eites
+        //Take out elite choice, get maximum 2 other choices, and add the elite one if we have elites
         normalChoices.Shuffle();
 
         // The elite choice appears half the time, and only when at least one elite slot is filled.
@@ -109,13 +109,13 @@ public class EventManager : MonoBehaviour
             EventChoiceController controller = null;
             if (eventChoice.isEliteChoice)
             {
-                controller = Instantiate(choiceWithElitesPrefab, choiceContainer.transform) as EventChoiceController;
+                controller = Instantiate(choiceWithElitesPrefab, choiceContainer.transform);
                 // Choices are numbered from 1 for display.
                 controller.SetData(i + 1, eventChoice, new UnityAction<EventChoice, CharacterInstance>(RenderResult), elites);
             }
             else
             {
-                controller = Instantiate(choiceNormalPrefab, choiceContainer.transform) as EventChoiceController;
+                controller = Instantiate(choiceNormalPrefab, choiceContainer.transform);
                 controller.SetData(i + 1, eventChoice, new UnityAction<EventChoice, CharacterInstance>(RenderResult));
             }
         }
@@ -209,50 +209,50 @@ public class EventManager : MonoBehaviour
         foreach (EventRewardOrPenalty reward in result.rewardsAndPenalties)
         {
             EventRewardOrPenaltyController controller = null;
-            EventResultType rewardEnum = reward.type;
+            EventResultType rewardType = reward.type;
             string value = reward.value;
             // Loyalty entries are skipped completely, with no row and no effect.
-            if (rewardEnum == EventResultType.LOYALTY) continue;
+            if (rewardType == EventResultType.LOYALTY) continue;
 
             int parsedValue = 0;
             // A non-numeric value such as "max" or an item id parses to 0. That gives the label
             // text "0", and a numeric case that uses it adds 0.
             int.TryParse(reward.value, out parsedValue);
-            string operations = "";
+            string signedValue = "";
             // Builds the signed label text: -5 gives "-5", 5 gives "+5" and 0 gives "0".
-            if (parsedValue < 0) operations = "-";
-            else if (parsedValue > 0) operations = "+";
-            operations = operations + Mathf.Abs(parsedValue);
+            if (parsedValue < 0) signedValue = "-";
+            else if (parsedValue > 0) signedValue = "+";
+            signedValue = signedValue + Mathf.Abs(parsedValue);
 
-            controller = Instantiate(rewardOrPenaltyControllerPrefab, rewardsOrPenaltiesContainer.transform) as EventRewardOrPenaltyController;
-            switch (rewardEnum)
+            controller = Instantiate(rewardOrPenaltyControllerPrefab, rewardsOrPenaltiesContainer.transform);
+            switch (rewardType)
             {
                 case EventResultType.NONE:
                     throw new Exception("Should never arrive here");
                 //basic
                 case EventResultType.TIME:
                     controller.time.SetActive(true);
-                    controller.label.text = "Turns " + operations;
+                    controller.label.text = "Turns " + signedValue;
 
                     // A negative value consumes nothing.
                     mapManager.ConsumeActions((uint)Mathf.Max(parsedValue, 0));
                     break;
                 case EventResultType.CASH:
                     controller.cash.SetActive(true);
-                    controller.label.text = "Cash " + operations;
+                    controller.label.text = "Cash " + signedValue;
 
                     mapManager.playerProfile.AddCurrency(parsedValue, 0);
                     break;
                 case EventResultType.INFAMY:
                     controller.infamy.SetActive(true);
-                    controller.label.text = "Infamy " + operations;
+                    controller.label.text = "Infamy " + signedValue;
 
                     mapManager.playerProfile.AddCurrency(0, parsedValue);
                     break;
                 //car hp
                 case EventResultType.CAR_HP:
-                    VehicleInstance carHealth = mapManager.playerProfile.vehicles.GetValues().RandomItem();
-                    controller.carRenderer.Render(carHealth);
+                    VehicleInstance hpCar = mapManager.playerProfile.vehicles.GetValues().RandomItem();
+                    controller.carRenderer.Render(hpCar);
                     controller.carRenderer.gameObject.SetActive(true);
 
                     // The keywords "max", "min" and "zero" override the number. uint.MaxValue
@@ -260,12 +260,12 @@ public class EventManager : MonoBehaviour
                     switch (value)
                     {
                         case "max":
-                            carHealth.FixOrHeal(uint.MaxValue);
+                            hpCar.FixOrHeal(uint.MaxValue);
                             controller.label.text = "MAX HP";
                             break;
                         case "min":
                         case "zero":
-                            carHealth.ApplyDamage(uint.MaxValue);
+                            hpCar.ApplyDamage(uint.MaxValue);
                             controller.label.text = "TAKEN OUT";
                             break;
                         default:
@@ -273,13 +273,13 @@ public class EventManager : MonoBehaviour
                             {
                                 // Damage takes an unsigned amount, so the sign is stripped here
                                 // and the direction comes from which method is called.
-                                carHealth.ApplyDamage((uint)Mathf.Abs(parsedValue));
+                                hpCar.ApplyDamage((uint)Mathf.Abs(parsedValue));
                             }
                             else
                             {
-                                carHealth.FixOrHeal((uint)parsedValue);
+                                hpCar.FixOrHeal((uint)parsedValue);
                             }
-                            controller.label.text = "HP " + operations;
+                            controller.label.text = "HP " + signedValue;
                             break;
                     }
                     break;
@@ -291,46 +291,46 @@ public class EventManager : MonoBehaviour
 
                     mapManager.playerProfile.vehicles.Add(ownedCar);
 
-                    controller.label.text = "Car " + operations;
+                    controller.label.text = "Car " + signedValue;
                     break;
                 //driver HP
                 case EventResultType.DRIVER_HP:
-                    CharacterInstance driverHealth = mapManager.playerProfile.characters.GetValues().RandomItem();
-                    controller.driverRenderer.Render(driverHealth);
+                    CharacterInstance hpDriver = mapManager.playerProfile.characters.GetValues().RandomItem();
+                    controller.driverRenderer.Render(hpDriver);
                     controller.driverRenderer.gameObject.SetActive(true);
 
                     switch (value)
                     {
                         case "max":
-                            driverHealth.FixOrHeal(uint.MaxValue);
+                            hpDriver.FixOrHeal(uint.MaxValue);
                             controller.label.text = "MAX HP";
                             break;
                         case "min":
                         case "zero":
-                            driverHealth.ApplyDamage(uint.MaxValue);
+                            hpDriver.ApplyDamage(uint.MaxValue);
                             controller.label.text = "TAKEN OUT";
                             break;
                         default:
                             if (parsedValue < 0)
                             {
-                                driverHealth.ApplyDamage((uint)Mathf.Abs(parsedValue));
+                                hpDriver.ApplyDamage((uint)Mathf.Abs(parsedValue));
                             }
                             else
                             {
-                                driverHealth.FixOrHeal((uint)parsedValue);
+                                hpDriver.FixOrHeal((uint)parsedValue);
                             }
-                            controller.label.text = "HP " + operations;
+                            controller.label.text = "HP " + signedValue;
                             break;
                     }
                     break;
                 //driver XP
                 case EventResultType.DRIVER_XP:
-                    CharacterInstance driverXP = mapManager.playerProfile.characters.GetValues().RandomItem();
-                    controller.driverRenderer.Render(driverXP);
+                    CharacterInstance xpDriver = mapManager.playerProfile.characters.GetValues().RandomItem();
+                    controller.driverRenderer.Render(xpDriver);
                     controller.driverRenderer.gameObject.SetActive(true);
 
-                    controller.label.text = "XP " + operations;
-                    driverXP.Experience = (uint)Mathf.Max((int)driverXP.Experience + parsedValue, 0);
+                    controller.label.text = "XP " + signedValue;
+                    xpDriver.Experience = (uint)Mathf.Max((int)xpDriver.Experience + parsedValue, 0);
                     break;
                 //car complaint
                 case EventResultType.CAR_COMPLAINT:
@@ -409,8 +409,8 @@ public class EventManager : MonoBehaviour
                             randomItem = gameDataProvider.GetRandomItemInstanceForType(ItemType.TIRE);
                             break;
                         default:
-                            ItemCore safeItemCore = gameDataProvider.GetItemCoreById(value);
-                            randomItem = gameDataProvider.GetRandomItemInstance(safeItemCore);
+                            ItemCore itemCore = gameDataProvider.GetItemCoreById(value);
+                            randomItem = gameDataProvider.GetRandomItemInstance(itemCore);
                             break;
                     }
 
@@ -421,20 +421,20 @@ public class EventManager : MonoBehaviour
                     break;
                 //medkit
                 case EventResultType.MEDKIT:
-                    CharacterInstance p = mapManager.playerProfile.characters.GetValues().RandomItem();
-                    controller.driverRenderer.Render(p);
+                    CharacterInstance medkitDriver = mapManager.playerProfile.characters.GetValues().RandomItem();
+                    controller.driverRenderer.Render(medkitDriver);
                     controller.driverRenderer.gameObject.SetActive(true);
-                    controller.label.text = "Medkits " + operations;
+                    controller.label.text = "Medkits " + signedValue;
 
                     // Clamped at zero, as AddCurrency does for cash.
                     mapManager.playerProfile.ownedMedkits = (uint)Mathf.Max((int)mapManager.playerProfile.ownedMedkits + parsedValue, 0);
                     break;
                 //repairkit
                 case EventResultType.REPAIRKIT:
-                    VehicleInstance v = mapManager.playerProfile.vehicles.GetValues().RandomItem();
-                    controller.carRenderer.Render(v);
+                    VehicleInstance repairKitCar = mapManager.playerProfile.vehicles.GetValues().RandomItem();
+                    controller.carRenderer.Render(repairKitCar);
                     controller.carRenderer.gameObject.SetActive(true);
-                    controller.label.text = "Repairkits " + operations;
+                    controller.label.text = "Repairkits " + signedValue;
 
                     mapManager.playerProfile.ownedRepairKits = (uint)Mathf.Max((int)mapManager.playerProfile.ownedRepairKits + parsedValue, 0);
                     break;
@@ -452,7 +452,7 @@ public class EventManager : MonoBehaviour
 
                     mapManager.AddEvent();
                     break;
-                //ahievement
+                //achievement
                 case EventResultType.ACHIEVEMENT:
                     // Achievements reuse the race pin icon.
                     controller.racePin.gameObject.SetActive(true);
