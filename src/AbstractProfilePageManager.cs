@@ -103,24 +103,24 @@ public abstract class AbstractProfilePageManager : MonoBehaviour
         // Draws five thumbnails centred on the current element, wrapping round the list in both
         // directions.
         elementsContainer.RemoveChildren();
-        int numOfCars = 5;
+        int thumbnailCount = 5;
         // Integer division: -5 / 2 is -2, so offsets run from -2 to 2.
-        int startFrom = -numOfCars / 2;
-        int numOfDriversAlive = dataElements.Count;
-        for (int i = startFrom; i < numOfCars + startFrom; i++)
+        int startFrom = -thumbnailCount / 2;
+        int elementCount = dataElements.Count;
+        for (int i = startFrom; i < thumbnailCount + startFrom; i++)
         {
             // Repeat wraps negative indices, e.g. index 0 with offset -2 in a list of 7 becomes 5.
             // With fewer than five elements, the same element appears more than once.
-            int indx = (int)Mathf.Repeat(dataIndex + i, numOfDriversAlive);
-            CharacterOrVehicleInstance data = dataElements[indx];
+            int elementIndex = (int)Mathf.Repeat(dataIndex + i, elementCount);
+            CharacterOrVehicleInstance data = dataElements[elementIndex];
             // The centre item gets scale 1 and alpha 1. Items at offset ±1 get scale 0.75 and
             // alpha 0.625; at ±2, scale 0.5 and alpha 0.25.
             float scale = 0.5f + (1 - Mathf.Abs((float)i) / -startFrom) * 0.5f;
             float alpha = 0.25f + (1 - Mathf.Abs((float)i) / -startFrom) * 0.75f;
-            EquipmentRenderer viewRenderer = Instantiate(elementsContainerPrefab, elementsContainer.transform);
-            viewRenderer.Render(data);
-            viewRenderer.SetAlpha(alpha);
-            viewRenderer.transform.localScale = viewRenderer.transform.localScale * scale;
+            EquipmentRenderer thumbnail = Instantiate(elementsContainerPrefab, elementsContainer.transform);
+            thumbnail.Render(data);
+            thumbnail.SetAlpha(alpha);
+            thumbnail.transform.localScale = thumbnail.transform.localScale * scale;
         }
     }
 
@@ -341,9 +341,9 @@ public abstract class AbstractProfilePageManager : MonoBehaviour
     protected void OnClickOnItemEquipmentSlot(EquipmentSlot slot)
     {
         selectedEquipmentSlot = slot;
-        ItemType selectedSlot = GameDataProvider.GetDefaultItemTypeFromEquipmentSlot(slot);
+        ItemType slotItemType = GameDataProvider.GetDefaultItemTypeFromEquipmentSlot(slot);
         // Only loose inventory items whose type matches the slot's default type are offered.
-        List<ItemInstance> items = playerProfile.items.ToList().FindAll(item => item != null && item.core.slot == selectedSlot);
+        List<ItemInstance> items = playerProfile.items.ToList().FindAll(item => item != null && item.core.slot == slotItemType);
         itemFilterController.Render(items, (itemInstance, itemView) =>
         {
             // Whatever the slot held before is returned to the inventory, so swapping never

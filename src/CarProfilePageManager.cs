@@ -25,7 +25,7 @@ public class CarProfilePageManager : AbstractProfilePageManager
             if (trait.description != "origin") continue;
             traitList.Add(trait);
         }
-        traitList = traitList.OrderBy(oElement => oElement.displaySort).ToList();
+        traitList = traitList.OrderBy(trait => trait.displaySort).ToList();
         traitLabel.text = string.Join(" ", traitList.Select(x => x.name).ToArray());
     }
 

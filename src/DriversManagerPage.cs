@@ -58,7 +58,7 @@ public class DriversManagerPage : MonoBehaviour
         List<CharacterInstance> finalCharacters = new List<CharacterInstance>();
         if (useFilter)
         {
-            finalCharacters.AddRange(characters.FindAll(oFind => oFind.unitType == filterType));
+            finalCharacters.AddRange(characters.FindAll(character => character.unitType == filterType));
         }
         else
         {
@@ -67,8 +67,8 @@ public class DriversManagerPage : MonoBehaviour
         driversContainer.gameObject.RemoveChildren();
         foreach (CharacterInstance driverData in finalCharacters)
         {
-            EquipmentRenderer trackViewRenderer = Instantiate(driverViewRenderer, driversContainer.transform);
-            SetDriverViewRenderer(trackViewRenderer, driverData);
+            EquipmentRenderer driverView = Instantiate(driverViewRenderer, driversContainer.transform);
+            SetDriverViewRenderer(driverView, driverData);
         }
         RectTransform driversContainerRect = driversContainer.GetComponent<RectTransform>();
         // Sizes the container to whole rows, e.g. 7 drivers with 3 columns need 3 rows.
@@ -80,25 +80,25 @@ public class DriversManagerPage : MonoBehaviour
         // slots.
         for (int i = 0; i < playerProfile.eliteCharacters.Length; i++)
         {
-            CharacterInstance trackData = playerProfile.eliteCharacters[i];
-            EquipmentRenderer eliteTrackViewRenderer = elites[i].GetComponent<EquipmentRenderer>();
-            if (trackData != null)
+            CharacterInstance eliteCharacter = playerProfile.eliteCharacters[i];
+            EquipmentRenderer eliteView = elites[i].GetComponent<EquipmentRenderer>();
+            if (eliteCharacter != null)
             {
-                eliteTrackViewRenderer.Render(trackData);
+                eliteView.Render(eliteCharacter);
             }
             else
             {
-                eliteTrackViewRenderer.RenderDummy();
-                eliteTrackViewRenderer.SetLabel("Vacant");
+                eliteView.RenderDummy();
+                eliteView.SetLabel("Vacant");
             }
         }
         ClearSelections();
     }
 
-    private void SetDriverViewRenderer(EquipmentRenderer driverViewRenderer, CharacterInstance driverData)
+    private void SetDriverViewRenderer(EquipmentRenderer driverView, CharacterInstance driverData)
     {
-        driverViewRenderer.Render(driverData);
-        Button button = driverViewRenderer.GetComponent<Button>();
+        driverView.Render(driverData);
+        Button button = driverView.GetComponent<Button>();
         button.onClick.AddListener(() =>
         {
             if (selectedEliteIndx == -1)
@@ -111,8 +111,8 @@ public class DriversManagerPage : MonoBehaviour
                 // favourite slots.
                 for (int i = 0; i < playerProfile.eliteCharacters.Length; i++)
                 {
-                    CharacterInstance trackData = playerProfile.eliteCharacters[i];
-                    if (trackData == driverData)
+                    CharacterInstance eliteCharacter = playerProfile.eliteCharacters[i];
+                    if (eliteCharacter == driverData)
                     {
                         playerProfile.eliteCharacters[i] = null;
                     }

@@ -320,8 +320,8 @@ public class MapManager : MonoBehaviour
 
     private void UpdateUITime()
     {
-        // The angle grows with actions remaining. With ACTIONS_PER_DAY at 4 the step is 90
-        // degrees, so 4 left gives 360. The division is integer, so per-day counts that don't
+        // The angle grows with actions remaining. With ACTIONS_PER_DAY at 8 the step is 45
+        // degrees, so 8 left gives 360. The division is integer, so per-day counts that don't
         // divide 360 round each step down.
         uiClockArrow.localEulerAngles = new Vector3(
         0f,

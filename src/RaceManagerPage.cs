@@ -283,8 +283,7 @@ public class RaceManagerPage : MonoBehaviour {
         // Vehicle carousel, built like the character one: previous, selected and next with
         // wraparound.
         for (int i = -1; i <= 1; i++) {
-            int newIndex = i + _vehicleIndex;
-            newIndex = (int)Mathf.Repeat(i + _vehicleIndex, playerProfile.vehicles.Count);
+            int newIndex = (int)Mathf.Repeat(i + _vehicleIndex, playerProfile.vehicles.Count);
             VehicleInstance vehicleInstance = playerProfile.vehicles.GetValues()[newIndex];
             EquipmentRenderer equipmentRenderer = Instantiate(vehicleRendererPrefab, vehicleContainer.transform);
             equipmentRenderer.Render(vehicleInstance);
@@ -367,7 +366,7 @@ public class RaceManagerPage : MonoBehaviour {
         TraitSet shotgunTraitSet = driver1TraitSet.Clone();
         TraitSet supportTraitSet = driver2TraitSet.Clone();
 
-        // Each seat's traits are filtered twice: first by the boolean flag, then by the seat. A
+        // Each seat's traits are filtered twice: first by isCore, then by the seat. A
         // trait only counts for the seat it belongs to.
         driverTraitSet = gameDataProvider.FilterTraitsBy(driverTraitSet, true);
         driverTraitSet = gameDataProvider.FilterTraitsBy(driverTraitSet, VehicleSlot.WHEELS);
@@ -381,8 +380,8 @@ public class RaceManagerPage : MonoBehaviour {
         // The three filtered seat sets are merged into one set for the whole crew.
         TraitSet allCharacterTraitSet = driverTraitSet + shotgunTraitSet + supportTraitSet;
 
-        TraitSet vehicleTraitSet2 = selectedVehicle.GetCombinedTraits();
-        vehicleTraitSet2 = gameDataProvider.FilterTraitsBy(vehicleTraitSet2, true);
+        TraitSet vehicleCoreTraitSet = selectedVehicle.GetCombinedTraits();
+        vehicleCoreTraitSet = gameDataProvider.FilterTraitsBy(vehicleCoreTraitSet, true);
 
         List<string> keys = allCharacterTraitSet.GetKeys();
         int index = 0;
@@ -392,16 +391,16 @@ public class RaceManagerPage : MonoBehaviour {
         for (int i = 0; i < keys.Count; i++) {
             string key = keys[i];
             int boostedValue = allCharacterTraitSet.GetValue(key);
-            int value = vehicleTraitSet2.GetValue(key);
+            int vehicleValue = vehicleCoreTraitSet.GetValue(key);
 
             // An ability icon is only shown where the vehicle's filtered value is above zero. Crew
             // traits the vehicle does not boost get no icon.
-            if (value > 0) {
+            if (vehicleValue > 0) {
                 // Counts only the icons actually created, so the numbers passed in run 0, 1, 2
                 // without gaps.
-                string debugString = index.ToString();
+                string keyValue = index.ToString();
                 PageAbilityIcon pageAbilityIcon = Instantiate(abilityIconPrefab, abilityContainer.transform);
-                pageAbilityIcon.Render(key, boostedValue, value, debugString);
+                pageAbilityIcon.Render(key, boostedValue, vehicleValue, keyValue);
 
                 index++;
             }

@@ -254,12 +254,12 @@ public class ShopManagerPage: MonoBehaviour
             UpdateTraitRow(abilityTraitSet, driverAbilityContainer);
 
             int maxSpeedLevel = traits.GetValue(CoreTrait.CORE_MAX_SPEED.GetDescription());
-            int acceleration = traits.GetValue(CoreTrait.CORE_ACCELERATION.GetDescription());
-            int cooldown = traits.GetValue(CoreTrait.CORE_COOLDOWN_REFRESH.GetDescription());
+            int accelerationLevel = traits.GetValue(CoreTrait.CORE_ACCELERATION.GetDescription());
+            int cooldownLevel = traits.GetValue(CoreTrait.CORE_COOLDOWN_REFRESH.GetDescription());
 
             int maxSpeed = GameDataProvider.GetMaxSpeedFromLevel(maxSpeedLevel);
-            int accelerationRate = GameDataProvider.GetAccelerationRate(acceleration);
-            int cooldownReduction = GameDataProvider.GetCooldownReduction(cooldown);
+            int accelerationRate = GameDataProvider.GetAccelerationRate(accelerationLevel);
+            int cooldownReduction = GameDataProvider.GetCooldownReduction(cooldownLevel);
 
             driverMaxSpeed.text = maxSpeed + " mph";
             driverAcceleration.text = accelerationRate + " /s";
@@ -285,10 +285,10 @@ public class ShopManagerPage: MonoBehaviour
         driverContainer.gameObject.RemoveChildren();
         for (int i = 0; i < playerProfile.shopCharacters.Count; i++)
         {
-            CharacterInstance item = playerProfile.shopCharacters[i];
+            CharacterInstance shopDriver = playerProfile.shopCharacters[i];
             
             EquipmentRenderer newEntry = Instantiate(driverItemPrefab, driverContainer.transform);
-            newEntry.Render(item);
+            newEntry.Render(shopDriver);
             Toggle toggleComponent = newEntry.GetComponent<Toggle>();
             toggleComponent.group = driverContainer;
             // Setting isOn here runs before the handler is attached, so building the list does not
@@ -325,17 +325,17 @@ public class ShopManagerPage: MonoBehaviour
             List<TraitEntry> entries = new List<TraitEntry>();
             foreach (string entryId in nonAbilityTraitSet.GetKeys())
             {
-                TraitEntry x = gameDataProvider.GetTraitFrom(entryId);
+                TraitEntry traitEntry = gameDataProvider.GetTraitFrom(entryId);
                 
-                if (x.description == "origin")
+                if (traitEntry.description == "origin")
                 {
-                    entries.Add(x);
+                    entries.Add(traitEntry);
                 }
             }
 
             // Sorted by displaySort so the name line keeps a fixed order whatever order the trait
             // keys are in.
-            entries = entries.OrderBy(oElement => oElement.displaySort).ToList();
+            entries = entries.OrderBy(entry => entry.displaySort).ToList();
 
             carTraitText.text = string.Join(" ", entries.Select(x => x.name).ToArray());
             
@@ -348,12 +348,12 @@ public class ShopManagerPage: MonoBehaviour
             UpdateTraitRow(abilityTraitSet, carAbilityContainer);
 
             int maxSpeedLevel = traits.GetValue(CoreTrait.CORE_MAX_SPEED.GetDescription());
-            int acceleration = traits.GetValue(CoreTrait.CORE_ACCELERATION.GetDescription());
-            int cooldown = traits.GetValue(CoreTrait.CORE_COOLDOWN_REFRESH.GetDescription());
+            int accelerationLevel = traits.GetValue(CoreTrait.CORE_ACCELERATION.GetDescription());
+            int cooldownLevel = traits.GetValue(CoreTrait.CORE_COOLDOWN_REFRESH.GetDescription());
 
             int maxSpeed = GameDataProvider.GetMaxSpeedFromLevel(maxSpeedLevel);
-            int accelerationRate = GameDataProvider.GetAccelerationRate(acceleration);
-            int cooldownReduction = GameDataProvider.GetCooldownReduction(cooldown);
+            int accelerationRate = GameDataProvider.GetAccelerationRate(accelerationLevel);
+            int cooldownReduction = GameDataProvider.GetCooldownReduction(cooldownLevel);
 
             carMaxSpeed.text = maxSpeed + " mph";
             carAcceleration.text = accelerationRate + " /s";
@@ -384,10 +384,10 @@ public class ShopManagerPage: MonoBehaviour
         carContainer.gameObject.RemoveChildren();
         for (int i = 0; i < playerProfile.shopVehicles.Count; i++)
         {
-            VehicleInstance item = playerProfile.shopVehicles[i];
+            VehicleInstance shopVehicle = playerProfile.shopVehicles[i];
 
             EquipmentRenderer newEntry = Instantiate(carItemPrefab, carContainer.transform);
-            newEntry.Render(item);
+            newEntry.Render(shopVehicle);
             Toggle toggleComponent = newEntry.GetComponent<Toggle>();
             toggleComponent.group = carContainer;
             toggleComponent.isOn = i == _selectedCarIndex;
