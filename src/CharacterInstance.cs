@@ -41,7 +41,7 @@ public class CharacterInstance : CharacterOrVehicleInstance
 		get
 		{
 			TraitSet combinedTraits = GetCombinedTraits();
-			return (uint)GameDataProvider.BASE_HP_CHARACTER + UnityExtension.Min(combinedTraits.GetValue(CoreTrait.CORE_HEALTH.GetDescription()), TraitEntry.MAX_LEVEL) + UnityExtension.Min(combinedTraits.GetValue("healthy"), TraitEntry.MAX_LEVEL);
+			return GameDataProvider.BASE_HP_CHARACTER + UnityExtension.Min(combinedTraits.GetValue(CoreTrait.CORE_HEALTH.GetDescription()), TraitEntry.MAX_LEVEL) + UnityExtension.Min(combinedTraits.GetValue("healthy"), TraitEntry.MAX_LEVEL);
 		}
 	}
 }

@@ -22,7 +22,7 @@ public class EventChoiceController : MonoBehaviour
     /// Normal choices wire the callback to their own Button with no elite. Elite choices add one
     /// button for each non-null elite, and that elite is passed to the callback.
     /// </summary>
-    public void SetData(int index, EventChoice choice, UnityAction<EventChoice, CharacterInstance> onEliteClick, CharacterInstance[] elites = null)
+    public void SetData(int index, EventChoice choice, UnityAction<EventChoice, CharacterInstance> onChoiceClick, CharacterInstance[] elites = null)
     {
         this.choice = choice;
 
@@ -32,7 +32,7 @@ public class EventChoiceController : MonoBehaviour
 
         if (!choice.isEliteChoice)
         {
-            AttachCallback(GetComponent<Button>(), onEliteClick, null);
+            AttachCallback(GetComponent<Button>(), onChoiceClick, null);
         }
         else
         {
@@ -43,22 +43,22 @@ public class EventChoiceController : MonoBehaviour
                 CharacterInstance elite = elites[i];
                 if (elite != null)
                 {
-                    EquipmentRenderer renderer = Instantiate(elitePrefab, eliteViews.transform) as EquipmentRenderer;
+                    EquipmentRenderer renderer = Instantiate(elitePrefab, eliteViews.transform);
                     renderer.Render(elite);
 
-                    AttachCallback(renderer.GetComponent<Button>(), onEliteClick, elite);
+                    AttachCallback(renderer.GetComponent<Button>(), onChoiceClick, elite);
                 }
             }
         }
     }
 
-    void AttachCallback(Button button, UnityAction<EventChoice, CharacterInstance> onEliteClick, CharacterInstance elite)
+    void AttachCallback(Button button, UnityAction<EventChoice, CharacterInstance> onChoiceClick, CharacterInstance elite)
     {
         // Listeners are only ever added here, so calling SetData twice on the same instance makes
         // each click fire the callback twice.
         button.onClick.AddListener(delegate 
         {
-            onEliteClick(choice, elite);
+            onChoiceClick(choice, elite);
         });
     }
 }

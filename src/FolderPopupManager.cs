@@ -43,11 +43,10 @@ public class FolderPopupManager : MonoBehaviour
     private void Awake()
     {
         animator = GetComponent<Animator>();
-        ControllerForFolderBehavior[] behaviour = animator.GetBehaviours<ControllerForFolderBehavior>();
-        if (behaviour != null && behaviour.Length > 0)
+        ControllerForFolderBehavior[] behaviours = animator.GetBehaviours<ControllerForFolderBehavior>();
+        if (behaviours != null && behaviours.Length > 0)
         {
-            ControllerForFolderBehavior playerBehaviour = behaviour[0];
-            playerBehaviour.OnAnimationFinished = OnAnimationFinished;
+            behaviours[0].OnAnimationFinished = OnAnimationFinished;
         }
 
         gameManager = FindObjectOfType<GameManager>();

@@ -75,8 +75,7 @@ public class GameManager : MonoBehaviour
         // GameDataProvider defaults that MapManager uses when it regenerates them.
         for (int i = 0; i < 100; i++)
         {
-            ItemInstance itemInstance = gameDataProvider.GetRandomItemInstance();
-            playerProfile.items.Add(itemInstance);
+            playerProfile.items.Add(gameDataProvider.GetRandomItemInstance());
         }
 
         for (int i =0; i < 10; i++)

@@ -3,16 +3,16 @@
 /// </summary>
 internal interface ISerializableDictionary
 {
-    string GetFieldAsString(int iterator);
+    string GetFieldAsString(int index);
 
-    string GetValueAsString(int iterator);
+    string GetValueAsString(int index);
 
     int Count { get; } 
 }
 
 internal interface ISerializableHashSet
 {
-    string GetValueAsString(int iterator);
+    string GetValueAsString(int index);
 
     int Count { get; }
 }

@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class InstaKillCollider : MonoBehaviour
 {
-    public InstaKillCollider()
-    {
-    }
-
     void Start()
     {
 
@@ -22,10 +18,10 @@ public class InstaKillCollider : MonoBehaviour
     /// </summary>
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        VehicleController c = collision.GetComponent<VehicleController>();
-        if (c != null)
+        VehicleController vehicleController = collision.GetComponent<VehicleController>();
+        if (vehicleController != null)
         {
-            c.kill();
+            vehicleController.kill();
         }
     }
 }

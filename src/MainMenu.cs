@@ -38,7 +38,6 @@ public class MainMenu : MonoBehaviour
     {
         gameManager.SelectProfile(index);
 
-        List<PlayerProfileModel> profiles = gameManager.GetAllProfiles();
         for (int i = 0; i < buttons.Count; i++)
         {
             buttons[i].onClick.RemoveAllListeners();

@@ -91,30 +91,29 @@ public class TraitSet : DictionaryStringInt
     /// <summary>
     /// Add another TraitSet to this trait set. Result is a new Set
     /// </summary>
-    /// <param name="other"></param>
     /// <returns></returns>
-    public static TraitSet operator +(TraitSet value0, TraitSet value1)
+    public static TraitSet operator +(TraitSet left, TraitSet right)
     {
         // With a null operand, the other operand itself is returned, not a copy, so changes to the
         // result reach that set.
-        if (value1 == null)
+        if (right == null)
         {
-            return value0;
+            return left;
         }
 
-        if (value0 == null)
+        if (left == null)
         {
-            return value1;
+            return right;
         }
 
         TraitSet sum = new TraitSet();
-        sum.CloneFrom(value0);
+        sum.CloneFrom(left);
 
-        // Keys only in value0 come through the clone, and value1's keys are added on top. For
+        // Keys only in left come through the clone, and right's keys are added on top. For
         // example, {A:1, B:1} + {A:2} gives A:3, B:1.
-        foreach (string key in value1.GetKeys())
+        foreach (string key in right.GetKeys())
         {
-            sum.SetValue(key, sum.GetValue(key) + value1.GetValue(key));
+            sum.SetValue(key, sum.GetValue(key) + right.GetValue(key));
         }
         return sum;
     }

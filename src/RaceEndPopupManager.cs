@@ -45,11 +45,11 @@ public class RaceEndPopupManager : MonoBehaviour
         CurrencyPackage gainedCurrency = rewards + collectedRewards;
         // The profile is credited and saved before any text is set. With no GameManager the screen
         // still shows, but nothing is stored.
-        GameManager object_GameManager = FindObjectOfType<GameManager>();
-        if (object_GameManager)
+        GameManager gameManager = FindObjectOfType<GameManager>();
+        if (gameManager)
         {
-            object_GameManager.GetCurrentProfile().AddCurrency(gainedCurrency);
-            object_GameManager.Save();
+            gameManager.GetCurrentProfile().AddCurrency(gainedCurrency);
+            gameManager.Save();
         }
 
         // Set currency amounts
@@ -72,8 +72,8 @@ public class RaceEndPopupManager : MonoBehaviour
         // Items come from the combined package, so both race and collected items appear.
         foreach (ItemInstance item in gainedCurrency.items)
         {
-            EquipmentRenderer i = Instantiate(itemTemplate, itemContainer.transform);
-            i.RenderItem(item);
+            EquipmentRenderer itemView = Instantiate(itemTemplate, itemContainer.transform);
+            itemView.RenderItem(item);
         }
 
         // Initialize display.

@@ -85,8 +85,7 @@ public class SerializableDictionary<KeyType, ValueType> : ISerializableDictionar
 
     public bool HasEntry(KeyType key)
     {
-        int idx = keys.IndexOf(key);
-        return idx != -1;
+        return keys.IndexOf(key) != -1;
     }
 
     public void RemoveValue(KeyType key)
@@ -141,37 +140,37 @@ public class SerializableDictionary<KeyType, ValueType> : ISerializableDictionar
     /// Index-based access by position in insertion order; an index at or past Count gives null,
     /// while a negative index throws.
     /// </summary>
-    public string GetFieldAsString(int iterator)
+    public string GetFieldAsString(int index)
     {
-        if (Count <= iterator)
+        if (Count <= index)
         {
             return null;
         }
 
-        return keys[iterator].ToString();
+        return keys[index].ToString();
     }
 
-    public string GetValueAsString(int iterator)
+    public string GetValueAsString(int index)
     {
-        if (Count <= iterator)
+        if (Count <= index)
         {
             return null;
         }
 
-        return values[iterator].ToString();
+        return values[index].ToString();
     }
 
     /// <summary>
     /// Overload by position; with int keys, a call on a DictionaryStringInt stays clear, but
     /// KeyType int would make it ambiguous.
     /// </summary>
-    public ValueType GetValue(int iterator)
+    public ValueType GetValue(int index)
     {
-        if (Count <= iterator)
+        if (Count <= index)
         {
             return default(ValueType);
         }
 
-        return values[iterator];
+        return values[index];
     }
 }

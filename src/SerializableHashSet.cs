@@ -4,7 +4,7 @@ using UnityEngine;
 
 
 /// <summary>
-/// Why is there no dictionary type that can be serialized?
+/// Why is there no hash set type that can be serialized?
 /// </summary>
 [System.Serializable]
 [SuppressMessage("ReSharper", "InconsistentNaming")]
@@ -44,10 +44,10 @@ public class SerializableHashSet<ValueType> : ISerializableHashSet
         return values.IndexOf(value);
     }
 
-    public ValueType this[int key]
+    public ValueType this[int index]
     {
-        get { return values[key]; }
-        set { values[key] = value; }
+        get { return values[index]; }
+        set { values[index] = value; }
     }
 
     public bool Remove(ValueType value)
@@ -58,8 +58,7 @@ public class SerializableHashSet<ValueType> : ISerializableHashSet
     public void Add(ValueType value)
     {
         // Linear check keeps entries unique; order is insertion order.
-        int idx = values.IndexOf(value);
-        if (idx == -1)
+        if (values.IndexOf(value) == -1)
         {
             values.Add(value);
         }
@@ -102,14 +101,14 @@ public class SerializableHashSet<ValueType> : ISerializableHashSet
     /// <summary>
     /// An index at or past Count returns null instead of throwing.
     /// </summary>
-    public string GetValueAsString(int iterator)
+    public string GetValueAsString(int index)
     {
-        if (Count <= iterator)
+        if (Count <= index)
         {
             return null;
         }
         
-        return values[iterator].ToString();
+        return values[index].ToString();
     }
 
     public List<ValueType> ToList()

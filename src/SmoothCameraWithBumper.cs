@@ -32,16 +32,16 @@ public class SmoothCameraWithBumper : MonoBehaviour
 	{
 		if (target)
 		{
-			Vector3 nextPosition = target.transform.position - transform.position;
+			Vector3 toTarget = target.position - transform.position;
 
-			float targetMagnitude = nextPosition.magnitude;
+			float distance = toTarget.magnitude;
 
 			// The step grows with distance: five times the gap per second. For example, a gap of 2
 			// units at a 0.02 s step moves 0.2 units ahead.
-			float modifier = targetMagnitude * 5f;
+			float followSpeed = distance * 5f;
 
-			Vector3 nextPositionDirection = nextPosition.normalized;
-			Vector3 lookAhead = transform.position + (nextPositionDirection * modifier * Time.deltaTime);
+			Vector3 direction = toTarget.normalized;
+			Vector3 lookAhead = transform.position + (direction * followSpeed * Time.deltaTime);
 			Vector3 newPosition = Vector3.Lerp (transform.position, lookAhead + offset, speed);
 			
 			// Z is forced to zDistance after the lerp so the camera stays at one depth in front of

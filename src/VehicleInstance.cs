@@ -3,10 +3,6 @@ using System;
 [Serializable]
 public class VehicleInstance : CharacterOrVehicleInstance
 {
-	public VehicleInstance()
-	{
-	}
-
 	/// <summary>
 	/// Base plus core health capped at TraitEntry.MAX_LEVEL, so extra trait levels above the cap
 	/// add nothing.
@@ -16,7 +12,7 @@ public class VehicleInstance : CharacterOrVehicleInstance
 		get
 		{
 			TraitSet combinedTraits = GetCombinedTraits();
-			return (uint)GameDataProvider.BASE_HP_VEHICLE + UnityExtension.Min(combinedTraits.GetValue(CoreTrait.CORE_HEALTH.GetDescription()), TraitEntry.MAX_LEVEL);
+			return GameDataProvider.BASE_HP_VEHICLE + UnityExtension.Min(combinedTraits.GetValue(CoreTrait.CORE_HEALTH.GetDescription()), TraitEntry.MAX_LEVEL);
 		}
 	}
 }
