@@ -77,13 +77,13 @@ public class CalendarModel : ISerializableData
 	}
 
 	/// <summary>
-	/// Loops until the draw differs from the current event and from NOTHING, so consecutive weeks
-	/// never repeat. It never ends if the enum holds no third value.
+	/// Loops until the draw differs from the current event, NOTHING and COUNT, so consecutive weeks
+	/// never repeat. It never ends if the enum holds no other value.
 	/// </summary>
 	public void GenerateNewWeeklyEvent()
 	{
 		WeeklyRandomEvents newEventUid = eventUid;
-		while(newEventUid == eventUid || newEventUid == WeeklyRandomEvents.NOTHING)
+		while(newEventUid == eventUid || newEventUid == WeeklyRandomEvents.NOTHING || newEventUid == WeeklyRandomEvents.COUNT)
 		{
 			newEventUid = GenericHelper.GetRandomEnum<WeeklyRandomEvents>();
 		}

@@ -49,7 +49,6 @@ public static class GenericHelper
     public static T GetRandomEnum<T>() where T : struct, Enum
     {
         T[] values = GetAllEnumValues<T>();
-        int count = values[values.Length - 1].ToString() == "COUNT" ? values.Length - 1 : values.Length;
-        return values[UnityEngine.Random.Range(0, count)];
+        return values[UnityEngine.Random.Range(0, values.Length)];
     }
 }
